@@ -44,10 +44,10 @@ public class CampaignSelector : MonoBehaviour
 	{
         // Entering in another mode falls back to campaign chapter 1, stage 1, so the level-1
         // indexing below stays in range.
-        if ( SingletonMonoBehaviour<GameController>.Instance.gameMode != (int)GameModes.Campaign )
+        if ( SingletonMonoBehaviour<GameController>.Instance.gameMode != (int)GAMEMODE.CAMPAIGN )
         {
-            Debug.LogError( "Wrong game mode! Expected: " + (int)GameModes.Campaign );
-            SingletonMonoBehaviour<GameController>.Instance.gameMode = (int)GameModes.Campaign;
+            Debug.LogError( "Wrong game mode! Expected: " + (int)GAMEMODE.CAMPAIGN );
+            SingletonMonoBehaviour<GameController>.Instance.gameMode = (int)GAMEMODE.CAMPAIGN;
             SingletonMonoBehaviour<GameController>.Instance.level = 1;
             SingletonMonoBehaviour<GameController>.Instance.stage = 1;
         }

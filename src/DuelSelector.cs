@@ -12,6 +12,7 @@ public class DuelSelector : MonoBehaviour
         // Reset on every entry so the initial "5 x 5" label matches level 1.
         SingletonMonoBehaviour<GameController>.Instance.level = 1;
         SingletonMonoBehaviour<GameController>.Instance.stage = 1;
+        SingletonMonoBehaviour<GameController>.Instance.gameMode = (int)GAMEMODE.DUEL;
 
 		txtDifficulty.text = "5 x 5";
 		txtDifficulty.Commit();

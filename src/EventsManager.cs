@@ -2,6 +2,12 @@ using UnityEngine;
 using System.Collections.Generic;
 
 public class EventsManager : MonoBehaviour {
+	// POST NOTIFICATION TYPES
+	public static class Event {
+		public const int SOCIALPOST = 0;
+		public const int TWITTERPOST = 1;
+	}
+	
 	// DELEGATE EVENT FUNCTIONS
 	public delegate void GridDragEndHandler();
 	public delegate void GridClickHandler(Vector2 position);

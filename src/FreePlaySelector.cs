@@ -15,10 +15,10 @@ public class FreePlaySelector : MonoBehaviour
 	private void Start()
 	{
         // Entering in another mode falls back to free play, level 1, stage 1.
-        if ( SingletonMonoBehaviour<GameController>.Instance.gameMode != (int)GameModes.FreePlay )
+        if ( SingletonMonoBehaviour<GameController>.Instance.gameMode != (int)GAMEMODE.FREEPLAY )
         {
-            Debug.LogError( "Wrong game mode! Expected: " + (int)GameModes.FreePlay );
-            SingletonMonoBehaviour<GameController>.Instance.gameMode = (int)GameModes.FreePlay;
+            Debug.LogError( "Wrong game mode! Expected: " + (int)GAMEMODE.FREEPLAY );
+            SingletonMonoBehaviour<GameController>.Instance.gameMode = (int)GAMEMODE.FREEPLAY;
             SingletonMonoBehaviour<GameController>.Instance.level = 1;
             SingletonMonoBehaviour<GameController>.Instance.stage = 1;
         }

@@ -332,7 +332,7 @@ public class HUDController : MonoBehaviour {
 			SingletonMonoBehaviour<SaveGameController>.Instance.Sound	=	true;
 		}
 
-		EventsManager.EnableMusic(SingletonMonoBehaviour<SaveGameController>.Instance.Sound);
+		EventsManager.EnableSound(SingletonMonoBehaviour<SaveGameController>.Instance.Sound);
 		AudioController.Play("Button Press");
 	}
 

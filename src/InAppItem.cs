@@ -1,5 +1,5 @@
 using UnityEngine;
-using InAppPurchase;
+using static InAppPurchase;
 
 /// <summary>
 /// Shop entry showing a store price and forwarding its click as "OnInAppItem" with the product

@@ -4,6 +4,22 @@ using System.Collections.Generic;
 
 public abstract class InAppPurchase : MonoBehaviour
 {
+	// Product numbers, as the store catalogues number them
+	public enum IAPProductEnum
+	{
+		ALL = 0,
+		CHINA,
+		JAPAN,
+		USA,
+		UK,
+		ITALY,
+		INDONESIA,
+		INDIA,
+		BRAZIL,
+		GENERATOR,
+		AD_UNLOCK = 10
+	}
+	
 	// All products
 	protected List<IAPProduct> inAppItems;
 	

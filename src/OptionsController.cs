@@ -84,8 +84,7 @@ public class OptionsController : MonoBehaviour {
 		else {
 			SingletonMonoBehaviour<SaveGameController>.Instance.Sound = true;
 		}
-        // The sound flag is broadcast through EnableMusic.
-        EventsManager.EnableMusic(SingletonMonoBehaviour<SaveGameController>.Instance.Sound);
+        EventsManager.EnableSound(SingletonMonoBehaviour<SaveGameController>.Instance.Sound);
 		AudioController.Play("Button Press");
 	}
 	
@@ -109,6 +108,13 @@ public class OptionsController : MonoBehaviour {
 		txtNotification.text = Localization.instance.Get("SettingsResetNotice").Replace("\\n", "\n");
 		txtNotification.Commit();
         
+	}
+
+	void OnRestorePressed () {
+		context = 2;
+		objNotification.SetActiveRecursively (true);
+		txtNotification.text = Localization.instance.Get("InAppRestore").Replace("\\n", "\n");
+		txtNotification.Commit();
 	}
 
 	void OnOK () {

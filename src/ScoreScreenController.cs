@@ -218,9 +218,7 @@ public class ScoreScreenController : MonoBehaviour {
 	
 	void ShowLocomotive () {
 		SingletonMonoBehaviour<GameController>.Instance.showLocomotive = false;
-		// Here the decade is v/10 + 1 with integer division, not ceil as in ShowTrainPart. For v
-		// 10 this gives 2, where the part sprite used 1.
-		int locoId = (SingletonMonoBehaviour<GameController>.Instance.level-1) * 2 + (SingletonMonoBehaviour<SaveGameController>.Instance.trainParts[SingletonMonoBehaviour<GameController>.Instance.level-1] / 10 + 1);
+		int locoId = (SingletonMonoBehaviour<GameController>.Instance.level-1) * 2 + Mathf.CeilToInt(SingletonMonoBehaviour<SaveGameController>.Instance.trainParts[SingletonMonoBehaviour<GameController>.Instance.level-1] / 10f);
 		
 		grpNewLoco.SetActiveRecursively(true);
 		

@@ -1,6 +1,6 @@
 using System.Collections;
 using UnityEngine;
-using InAppPurchase;
+using static InAppPurchase;
 
 public class ShopController : MonoBehaviour
 {

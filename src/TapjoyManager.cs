@@ -27,6 +27,7 @@ public class TapjoyManager : SingletonMonoBehaviour<TapjoyManager>
 		 
 		TapjoyPlugin.tapPointsEarned += OnPointsEarned;
 		TapjoyPlugin.viewClosed += OnViewClosed;
+		EventsManager.onMoreGames += ShowOfferWall;
 	}
 	 
 	 
@@ -43,6 +44,7 @@ public class TapjoyManager : SingletonMonoBehaviour<TapjoyManager>
 		 
 		TapjoyPlugin.tapPointsEarned -= OnPointsEarned;
 		TapjoyPlugin.viewClosed -= OnViewClosed;
+		EventsManager.onMoreGames -= ShowOfferWall;
 	}
 	#endregion
 	

@@ -467,7 +467,7 @@ public class Test2 : MonoBehaviour {
 	private void showOps()
 	{
 		
-		if(_opsWindow == EnumOps.NODE) {
+		if(_opsWindow == EnumOps.SCORE) {
 			
 			GUILayout.Space(25);
 			GUILayout.BeginVertical();

@@ -1,0 +1,4 @@
+public enum EnumWebServiceProxyAction {
+	GET,
+	POST
+}

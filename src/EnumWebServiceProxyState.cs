@@ -1,0 +1,11 @@
+public enum EnumWebServiceProxyState {
+	NONE,
+	IDLE,
+	STARTED,
+	BUSY,
+	COMPLETED,
+	ERROR,
+	TIMEOUT,
+	CANCELLED,
+	DISCONNECTED
+}

@@ -1,0 +1,6 @@
+public enum GAMESTATE {
+	INVALID,
+	PLAYING = 1,
+	PAUSED,
+	COMPLETE
+}

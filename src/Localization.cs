@@ -1,0 +1,115 @@
+using UnityEngine;
+using System.Collections.Generic;
+
+/// <summary>
+/// Holds the texts of the current language, read from a "Key = Value" file in Resources named
+/// after the language. Labels ask Get(key); a missing key returns the key itself.
+/// </summary>
+public class Localization : MonoBehaviour
+{
+	public static Localization instance;
+	
+	public string startingLanguage = "English";
+	
+	/// <summary>
+	/// Language files known in advance, in the same order as fontSets. A language found here is
+	/// read from its asset; any other is loaded from Resources by name.
+	/// </summary>
+	public TextAsset[] languages = new TextAsset[0];
+	
+	public tk2dFontData[] fontSets = new tk2dFontData[0];
+	
+	private Dictionary<string, string> mDictionary = new Dictionary<string, string>();
+	
+	private string mLanguage;
+	
+	public string currentLanguage
+	{
+		get{
+			return mLanguage;
+		}
+		set{
+			TextAsset asset = null;
+			foreach (TextAsset language in languages)
+			{
+				if (language != null && language.name == value)
+				{
+					asset = language;
+				}
+			}
+			if (asset == null)
+			{
+				asset = Resources.Load(value, typeof(TextAsset)) as TextAsset;
+			}
+			
+			if (asset == null)
+			{
+				Debug.LogError("Language file not found: " + value);
+				return;
+			}
+			
+			Load(asset.text);
+			mLanguage = value;
+			
+			EventsManager.Localize(this);
+			LocalizeLoaders();
+		}
+	}
+	
+	void Awake ()
+	{
+		if (instance != null && instance != this)
+		{
+			Destroy(this.gameObject);
+			return;
+		}
+		
+		instance = this;
+		DontDestroyOnLoad(this.gameObject);
+		
+		currentLanguage = startingLanguage;
+	}
+	
+	// Kept objects are enabled again after each scene loads, so the new scene's loaders are
+	// localized here.
+	void OnEnable ()
+	{
+		if (instance == this && !string.IsNullOrEmpty(mLanguage))
+		{
+			LocalizeLoaders();
+		}
+	}
+	
+	public string Get (string key)
+	{
+		string val;
+		if (key != null && mDictionary.TryGetValue(key, out val))
+		{
+			return val;
+		}
+		return key;
+	}
+	
+	// One "Key = Value" a line; blank lines and lines starting with "//" are skipped.
+	void Load (string text)
+	{
+		mDictionary.Clear();
+		foreach (string line in text.Split('\n'))
+		{
+			int index = line.IndexOf('=');
+			if (index > 0 && !line.TrimStart().StartsWith("//"))
+			{
+				mDictionary[line.Substring(0, index).Trim()] = line.Substring(index + 1).Trim();
+			}
+		}
+	}
+	
+	// LanguageLoader does not listen to the localize event, so it gets the message.
+	void LocalizeLoaders ()
+	{
+		foreach (LanguageLoader loader in FindObjectsOfType(typeof(LanguageLoader)))
+		{
+			loader.SendMessage("OnLocalize", this);
+		}
+	}
+}
