@@ -14,6 +14,7 @@ public static class Program
 		CultureInfo.DefaultThreadCurrentCulture = CultureInfo.InvariantCulture;
 		CultureInfo.CurrentCulture = CultureInfo.InvariantCulture;
 		Boot(args.Length > 0 ? args[0] : null);
+		Engine.Frame(); // the first screen's Start runs before it is printed
 		Console.WriteLine(Show());
 		string line;
 		while (!Engine.QuitRequested && (line = Console.ReadLine()) != null)
@@ -60,6 +61,8 @@ public static class Program
 			Engine.Frame();
 			Thread.Sleep(30);
 		}
+		// A screen loaded by the last frame gets its Start before it is printed or pressed.
+		if (Time.timeSinceLevelLoad == 0f) Engine.Frame();
 	}
 
 	/// <summary>Runs one typed command; returns a line to print, or null.</summary>
@@ -207,7 +210,7 @@ public static class Program
 		lines.Add("== " + Application.loadedLevelName + " ==");
 		foreach (GameObject o in Engine.AllObjects.ToList())
 		{
-			if (!Shown(o) || !OnScreen(o) || o.GetComponent<Grid>() != null || o.transform.parent != null && o.transform.parent.GetComponent<Grid>() != null) continue;
+			if (!Shown(o) || !OnScreen(o) || o.GetComponent<Grid>() != null || o.transform.parent != null && (o.transform.parent.GetComponent<Grid>() != null || o.transform.parent.GetComponent<StageController>() != null)) continue;
 			string what = Describe(o);
 			if (what != null && !(o.GetComponent<tk2dTextMesh>() != null && o.GetComponent<tk2dTextMesh>().committedText == string.Empty)) lines.Add("  " + o.name + ": " + what);
 		}
@@ -241,7 +244,7 @@ public static class Program
 		return string.Join("\n", rows);
 	}
 
-	/// <summary>"rail-start-north-2" prints as S^2, "rail-horizontal-3" as -3, "rail-south-east-1" as SE1.</summary>
+	/// <summary>"rail-start-north-2" prints as S^2, "rail-horizontal-3" as -3, "rail-south-east-1" as SE1, a rail's tip "rail-south-1" as s1 (not S1, an endpoint).</summary>
 	static string Piece(string sprite)
 	{
 		string[] parts = sprite.Split('-');
@@ -256,7 +259,7 @@ public static class Program
 			case "start-west": return "S<" + colour;
 			case "horizontal": return "-" + colour;
 			case "vertical": return "|" + colour;
-			default: return string.Concat(shape.Split('-').Select(s => char.ToUpper(s[0]))) + colour;
+			default: return (shape.Contains('-') ? string.Concat(shape.Split('-').Select(s => char.ToUpper(s[0]))) : shape.Substring(0, 1)) + colour;
 		}
 	}
 

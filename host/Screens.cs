@@ -61,7 +61,7 @@ public static class Screens
 		return s;
 	}
 
-	/// <summary>A label; with a key, a LanguageLoader (or a LanguageCustomizer when customize is set) fills it from the language file.</summary>
+	/// <summary>A label; with a key, a LanguageLoader (or a LanguageCustomizer, which also makes "\n" line breaks, when customize is set) fills it from the language file.</summary>
 	public static tk2dTextMesh Text(string name, GameObject parent, string key = null, float x = MidX, float y = MidY, bool customize = false)
 	{
 		tk2dTextMesh t = Obj(name, parent, x, y).AddComponent<tk2dTextMesh>();
@@ -149,7 +149,10 @@ public static class Screens
 		GameObject root = c.gameObject;
 		Text("lblTitle", root, "MenuTitle", MidX, 900).gameObject.AddComponent<ZoomLoop>();
 		Sprite("gear", root, 100, 100).gameObject.AddComponent<RotateGear>().speed = 45f;
-		Sprite("smoke", root, 600, 800).gameObject.AddComponent<SpriteSheet>();
+		// A four-frame smoke sheet: SpriteSheet needs a renderer and steps its texture offset.
+		GameObject smoke = Obj("smoke", root, 600, 800);
+		smoke.AddComponent<Renderer>();
+		smoke.AddComponent<SpriteSheet>().UvTieX = 4;
 		Button("OnCampaign", root, root, null, MidX, 700);
 		Button("OnFreePlay", root, root, null, MidX, 620);
 		Button("OnRandom", root, root, null, MidX, 540);
@@ -185,15 +188,26 @@ public static class Screens
 		Camera();
 		CutscenesController c = Script<CutscenesController>();
 		GameObject root = c.gameObject;
+		// The groups are plain holders: PlayCutscene takes the first sprite and label under grpCutscene.
+		foreach (GameObject group in new[] { c.grpIntro, c.grpCutscene, c.grpOutro }) UnityEngine.Object.DestroyImmediate(group.GetComponent<tk2dSprite>());
 		c.introSequences = new GameObject[2];
 		for (int i = 0; i < 2; i++)
 		{
-			GameObject sequence = Obj("intro" + (i + 1), c.grpIntro, 0, 0);
+			// Each intro display is shown on its own (grpIntro is switched off and never back on).
+			GameObject sequence = Obj("intro" + (i + 1), null, 0, 0);
 			Sprite("imgIntro" + (i + 1), sequence, MidX, 600, "intro-" + (i + 1));
-			tk2dTextMesh text = Text("lblIntro" + (i + 1), sequence, i == 0 ? "Intro1-1" : null, MidX, 200);
+			tk2dTextMesh text = Text("lblIntro" + (i + 1), sequence, i == 0 ? "Intro1-1" : null, MidX, 200, true);
 			if (i == 0) text.gameObject.AddComponent<FadeIn>().time = 1f;
-			else text.gameObject.AddComponent<MoveText>().time = 1f;
+			else
+			{
+				// The second display's text slides in from the right over three seconds.
+				MoveText move = text.gameObject.AddComponent<MoveText>();
+				move.time = 3f;
+				move.relativeX = -300f;
+				text.transform.localPosition = new Vector3(MidX + 300f, 200, 0);
+			}
 			c.introSequences[i] = sequence;
+			sequence.active = false;
 		}
 		c.grpIntro.transform.localPosition = Vector3.zero;
 		c.grpCutscene.transform.localPosition = Vector3.zero;
@@ -201,7 +215,7 @@ public static class Screens
 		Sprite("imgCutscene", c.grpCutscene, MidX, 600, "cutscene-1");
 		Text("lblCutscene", c.grpCutscene, null, MidX, 200).gameObject.AddComponent<FadeIn>().time = 1f;
 		Sprite("imgOutro", c.grpOutro, MidX, 600, "outro");
-		Text("lblOutro", c.grpOutro, "Outro", MidX, 200).gameObject.AddComponent<FadeIn>().time = 1f;
+		Text("lblOutro", c.grpOutro, "Outro", MidX, 200, true).gameObject.AddComponent<FadeIn>().time = 1f;
 		Tap(c.btnSkip, root, "OnSkip").transform.localPosition = new Vector3(650, 60, 0);
 		Button("OnNextSequence", root, root, null, MidX, 60);
 	}
@@ -350,7 +364,7 @@ public static class Screens
 		Button("OnMainMenuPressed", hud.menuPause, root);
 		Button("OnOpenInstruction", hud.menuPause, root);
 		Button("OnCloseInstruction", hud.grpHowToPlay, root);
-		Text("lblHowToPlay", hud.grpHowToPlay, "HowToPlay");
+		Text("lblHowToPlay", hud.grpHowToPlay, "HowToPlay", MidX, MidY, true);
 		hud.grpHowToPlay.active = false;
 		hud.objSpark.AddComponent<tk2dAnimatedSprite>();
 		hud.spark.AddComponent<tk2dAnimatedSprite>();
@@ -420,6 +434,8 @@ public static class Screens
 		Button("OnRestorePressed", root, root, null, MidX, 400);
 		Button("OnMainMenu", root, root, null, 60, 60);
 		Notification(root, c.objNotification, c.btnOK, c.btnCancel, c.txtNotification, "OnOK", "OnCancel");
+		// The script never hides its dialog at start: it starts hidden.
+		c.objNotification.SetActiveRecursively(false);
 	}
 
 	static void Credits()

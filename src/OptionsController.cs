@@ -24,6 +24,7 @@ public class OptionsController : MonoBehaviour {
 		// handler added here.
 		InAppManager.IAPRestoreSuccess += OnRestoreSuccess;
 		InAppManager.IAPRestoreFailed += OnRestoreFailed;
+		InAppManager.IAPSuccess += OnRestoredItem;
 		
 		EventsManager.onEnableSound += RefreshSound;
 		EventsManager.onEnableMusic += RefreshMusic;
@@ -32,6 +33,7 @@ public class OptionsController : MonoBehaviour {
 	void OnDisable () {
 		InAppManager.IAPRestoreSuccess -= OnRestoreSuccess;
 		InAppManager.IAPRestoreFailed -= OnRestoreFailed;
+		InAppManager.IAPSuccess -= OnRestoredItem;
 
 		EventsManager.onEnableSound -= RefreshSound;
 		EventsManager.onEnableMusic -= RefreshMusic;
@@ -155,6 +157,11 @@ public class OptionsController : MonoBehaviour {
         btnCancel.SetActiveRecursively (false);
         txtNotification.text = Localization.instance.Get("InAppRestoreDone").Replace("\\n", "\n");;
         txtNotification.Commit();
+	}
+
+	// Each restored purchase is granted as the shop grants it.
+	void OnRestoredItem (InAppPurchase.IAPProduct product) {
+		ShopController.RefreshSavegame(product.productEnum);
 	}
 
 	void OnRestoreFailed (string reason) {

@@ -541,7 +541,7 @@ public class ShopController : MonoBehaviour
 			}
 		}
 	}
-	void RefreshSavegame (int productEnum)
+	public static void RefreshSavegame (int productEnum)
 	{
 		SaveGameController saveController = SingletonMonoBehaviour<SaveGameController>.Instance;
 		

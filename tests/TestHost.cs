@@ -2,6 +2,7 @@
 using System;
 using System.IO;
 using System.Linq;
+using System.Reflection;
 using UnityEngine;
 using Xunit;
 
@@ -26,6 +27,9 @@ public static class TestHost
 	public static void Boot(string screen = null, string dataFolder = null)
 	{
 		Engine.Reset();
+		// A Game screen left by an earlier test stays subscribed to onConnectionChange (its OnDisable never drops it).
+		foreach (FieldInfo f in typeof(EventsManager).GetFields(BindingFlags.Static | BindingFlags.NonPublic))
+			if (typeof(Delegate).IsAssignableFrom(f.FieldType)) f.SetValue(null, null);
 		Engine.Quiet = true;
 		Engine.Paced = false;
 		Engine.ResourcesFolder = Resources;

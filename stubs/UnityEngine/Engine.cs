@@ -128,6 +128,9 @@ namespace UnityEngine
 
 		public static void Reset()
 		{
+			// Live scripts get OnDisable first, so they stop listening to static events (as when a screen unloads).
+			foreach (var b in behaviours.ToArray())
+				if (b.live && !b.destroyed) { b.live = false; Message(b, "OnDisable"); }
 			foreach (var o in objects)
 			{
 				o.destroyed = true;

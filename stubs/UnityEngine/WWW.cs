@@ -1,4 +1,4 @@
-// Stand-in for the engine's WWW web request: real HTTP through one shared HttpClient (which follows the machine's http_proxy setting).
+// Stand-in for the engine's WWW web request: real HTTP through a shared HttpClient (which follows the machine's http_proxy setting, or HttpClient.DefaultProxy when a test sets it).
 using System;
 using System.Collections;
 using System.Collections.Generic;
@@ -11,7 +11,9 @@ namespace UnityEngine
 {
 	public class WWW : IDisposable
 	{
-		static readonly HttpClient client = new HttpClient();
+		// Made again when HttpClient.DefaultProxy changes (a client keeps the proxy of its first request).
+		static HttpClient client;
+		static System.Net.IWebProxy clientProxy;
 		readonly CancellationTokenSource cancel = new CancellationTokenSource();
 		volatile bool done;
 		byte[] data;
@@ -52,10 +54,16 @@ namespace UnityEngine
 				done = true;
 				return;
 			}
-			Task.Run(() => Send(req));
+			if (client == null || clientProxy != HttpClient.DefaultProxy)
+			{
+				clientProxy = HttpClient.DefaultProxy;
+				client = new HttpClient();
+			}
+			HttpClient c = client;
+			Task.Run(() => Send(c, req));
 		}
 
-		async Task Send(HttpRequestMessage req)
+		async Task Send(HttpClient client, HttpRequestMessage req)
 		{
 			try
 			{
