@@ -26,12 +26,6 @@ public class PluginCallbacks : MonoBehaviour
 		queue.Add(new Pending { frame = Engine.FrameCount, action = action });
 	}
 
-	/// <summary>Callbacks waiting to be delivered.</summary>
-	public static int PendingCount { get { return queue.Count; } }
-
-	/// <summary>For tests: drops every waiting callback.</summary>
-	public static void Clear() { queue.Clear(); }
-
 	void Update()
 	{
 		if (this != pump) return;

@@ -6,7 +6,7 @@ using UnityEngine;
 
 namespace Prime31
 {
-	public enum HTTPVerb { GET, POST, PUT, DELETE }
+	public enum HTTPVerb { GET }
 
 	public class P31Error
 	{
@@ -63,8 +63,6 @@ namespace Prime31
 			if (fail) PluginCallbacks.Post(() => FacebookManager.RaiseLoginFailed(new P31Error("Login failed")));
 			else PluginCallbacks.Post(FacebookManager.RaiseSessionOpened);
 		}
-
-		public static void logout() { sessionOpen = false; }
 
 		/// <summary>For tests: closes the session and clears the fail flags.</summary>
 		public static void Reset() { sessionOpen = false; FailNextLogin = false; FailNextPost = false; }
@@ -147,8 +145,6 @@ namespace Prime31
 			if (fail) PluginCallbacks.Post(() => TwitterManager.RaiseLoginFailed("Login cancelled"));
 			else PluginCallbacks.Post(() => TwitterManager.RaiseLoginSucceeded(LocalUserName));
 		}
-
-		public static void logout() { loggedIn = false; }
 
 		public static void postStatusUpdate(string status)
 		{

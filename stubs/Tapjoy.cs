@@ -3,7 +3,7 @@
 using System;
 using UnityEngine;
 
-public enum TapjoyViewType { FULLSCREEN_AD, DAILY_REWARD_AD, OFFERWALL_AD }
+public enum TapjoyViewType { OFFERWALL_AD }
 
 /// <summary>
 /// Connect always succeeds; GetTapPoints reports the balance; spending more than the balance fails;
@@ -12,9 +12,6 @@ public enum TapjoyViewType { FULLSCREEN_AD, DAILY_REWARD_AD, OFFERWALL_AD }
 public static class TapjoyPlugin
 {
 	static int points;
-
-	/// <summary>The GameObject name given by SetCallbackHandler (events are raised directly).</summary>
-	public static string CallbackHandler { get; private set; }
 
 	public static event Action connectCallSucceeded;
 	public static event Action connectCallFailed;
@@ -30,7 +27,7 @@ public static class TapjoyPlugin
 
 	public static int Points { get { return points; } }
 
-	public static void SetCallbackHandler(string handlerName) { CallbackHandler = handlerName; }
+	public static void SetCallbackHandler(string handlerName) { }
 
 	public static void RequestTapjoyConnect(string appId, string secretKey)
 	{

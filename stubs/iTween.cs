@@ -8,13 +8,13 @@ using UnityEngine;
 /// Each call adds one iTween component to the target. It waits "delay", then runs "time" seconds
 /// (scaled time, or real time with "ignoretimescale"), calls "onupdate" each frame (a value tween
 /// passes its float) on "onupdatetarget" or the target, and at the end sends "oncomplete" to
-/// "oncompletetarget" or the target. "looptype" loop or pingPong repeats forever. A new tween of the
+/// "oncompletetarget" or the target. "looptype" pingPong repeats forever. A new tween of the
 /// same kind (move, scale or value) on the same object replaces the running one.
 /// </summary>
 public class iTween : MonoBehaviour
 {
-	public enum EaseType { linear, easeInQuad, easeOutQuad, easeInOutQuad, easeInCubic, easeOutCubic, easeInOutCubic, easeInExpo, easeOutExpo, easeInOutExpo, easeOutBounce, easeOutElastic, spring, punch }
-	public enum LoopType { none, loop, pingPong }
+	public enum EaseType { linear, easeOutCubic, easeInExpo, easeOutExpo, easeOutBounce, easeOutElastic }
+	public enum LoopType { none, pingPong }
 
 	static readonly List<iTween> running = new List<iTween>();
 

@@ -42,10 +42,9 @@ public class tk2dSprite : MonoBehaviour
 	}
 }
 
-/// <summary>A font asset: only its name.</summary>
+/// <summary>A font asset.</summary>
 public class tk2dFontData
 {
-	public string name;
 }
 
 public class tk2dTextMesh : MonoBehaviour
@@ -54,7 +53,6 @@ public class tk2dTextMesh : MonoBehaviour
 	public Color color = Color.white;
 	public Color color2 = Color.white;
 	public tk2dFontData font;
-	public int maxChars = 64;
 
 	[System.NonSerialized] string committed;
 
@@ -87,8 +85,6 @@ public class tk2dAnimatedSprite : tk2dSprite
 	bool playing;
 	float clipTime;
 
-	public string clipName { get { return clipId >= 0 && clipId < clipNames.Count ? clipNames[clipId] : ""; } }
-
 	public int GetClipIdByName(string name)
 	{
 		int id = clipNames.IndexOf(name);
@@ -96,13 +92,7 @@ public class tk2dAnimatedSprite : tk2dSprite
 		return id;
 	}
 
-	public bool isPlaying { get { return playing; } }
-
 	public void Play() { playing = true; clipTime = 0f; }
-
-	public void Play(string name) { clipId = GetClipIdByName(name); Play(); }
-
-	public void Stop() { playing = false; }
 
 	void Start()
 	{

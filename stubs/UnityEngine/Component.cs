@@ -16,26 +16,12 @@ namespace UnityEngine
 		public Camera camera => GetComponent<Camera>();
 		public string tag { get => go?.tag; set { if (go != null) go.tag = value; } }
 		public override string name { get => go?.name; set { if (go != null) go.name = value; } }
-		public bool CompareTag(string t) => go != null && go.tag == t;
 
 		public T GetComponent<T>() => go == null ? default : go.GetComponent<T>();
-		public Component GetComponent(Type type) => go?.GetComponent(type);
-		public Component GetComponent(string type) => go?.GetComponent(type);
-		public T[] GetComponents<T>() => go?.GetComponents<T>();
-		public Component[] GetComponents(Type type) => go?.GetComponents(type);
 		public T GetComponentInChildren<T>() => go == null ? default : go.GetComponentInChildren<T>();
-		public Component GetComponentInChildren(Type type) => go?.GetComponentInChildren(type);
-		public T[] GetComponentsInChildren<T>() => go?.GetComponentsInChildren<T>();
-		public T[] GetComponentsInChildren<T>(bool includeInactive) => go?.GetComponentsInChildren<T>(includeInactive);
 
 		public void SendMessage(string methodName) => go.SendMessage(methodName);
 		public void SendMessage(string methodName, object value) => go.SendMessage(methodName, value);
-		public void SendMessage(string methodName, SendMessageOptions options) => go.SendMessage(methodName, options);
-		public void SendMessage(string methodName, object value, SendMessageOptions options) => go.SendMessage(methodName, value, options);
-		public void BroadcastMessage(string methodName) => go.BroadcastMessage(methodName);
-		public void BroadcastMessage(string methodName, object parameter) => go.BroadcastMessage(methodName, parameter);
-		public void BroadcastMessage(string methodName, SendMessageOptions options) => go.BroadcastMessage(methodName, options);
-		public void BroadcastMessage(string methodName, object parameter, SendMessageOptions options) => go.BroadcastMessage(methodName, parameter, options);
 
 		// Engine components copy their own state when an object is instantiated.
 		internal virtual void CopyFrom(Component src) { }
@@ -54,19 +40,16 @@ namespace UnityEngine
 			set => localPos = parent_ == null ? value : value - parent_.position;
 		}
 		public Vector3 localScale { get => localScale_; set => localScale_ = value; }
-		public Vector3 lossyScale => parent_ == null ? localScale_ : Vector3.Scale(parent_.lossyScale, localScale_);
 		public Vector3 localEulerAngles { get => localEuler; set => localEuler = Wrap(value); }
 		public Vector3 eulerAngles
 		{
 			get => parent_ == null ? localEuler : Wrap(parent_.eulerAngles + localEuler);
 			set => localEuler = Wrap(parent_ == null ? value : value - parent_.eulerAngles);
 		}
-		public Quaternion localRotation { get => Quaternion.Euler(localEuler); set => localEulerAngles = value.eulerAngles; }
 		public Quaternion rotation { get => Quaternion.Euler(eulerAngles); set => eulerAngles = value.eulerAngles; }
 		static Vector3 Wrap(Vector3 v) => new Vector3(Mathf.Repeat(v.x, 360f), Mathf.Repeat(v.y, 360f), Mathf.Repeat(v.z, 360f));
 
 		public Transform parent { get => parent_; set => SetParent(value, true); }
-		public void SetParent(Transform p) => SetParent(p, true);
 		public void SetParent(Transform p, bool worldPositionStays)
 		{
 			if (ReferenceEquals(p, parent_)) return;
@@ -81,10 +64,6 @@ namespace UnityEngine
 		internal void Attach(Transform p) { parent_ = p; p.children.Add(this); }
 
 		public Transform root { get { var t = this; while (t.parent_ != null) t = t.parent_; return t; } }
-		public int childCount => children.Count;
-		public Transform GetChild(int index) => children[index];
-		public bool IsChildOf(Transform p) { for (var t = this; t != null; t = t.parent_) if (t == p) return true; return false; }
-		public void DetachChildren() { foreach (var c in children.ToArray()) c.parent = null; }
 
 		// Direct child by name; "a/b" walks down.
 		public Transform Find(string name)
@@ -100,11 +79,6 @@ namespace UnityEngine
 		public Transform FindChild(string name) => Find(name);
 
 		public IEnumerator GetEnumerator() => children.ToArray().GetEnumerator();
-
-		public void Translate(Vector3 v) => position += v;
-		public void Translate(float x, float y, float z) => Translate(new Vector3(x, y, z));
-		public void Rotate(Vector3 euler) => localEulerAngles += euler;
-		public void Rotate(float x, float y, float z) => Rotate(new Vector3(x, y, z));
 
 		internal override void CopyFrom(Component src)
 		{
@@ -122,15 +96,10 @@ namespace UnityEngine
 			get => enabled_;
 			set { if (enabled_ == value) return; enabled_ = value; Engine.Refresh(this); }
 		}
-		public bool isActiveAndEnabled => live;
 	}
 
 	public class MonoBehaviour : Behaviour
 	{
-		public bool useGUILayout = true;
-
-		public static void print(object message) => Debug.Log(message);
-
 		public Coroutine StartCoroutine(IEnumerator routine) => Engine.StartCoroutine(this, routine, null);
 		public Coroutine StartCoroutine(string methodName) => StartCoroutine(methodName, null);
 		public Coroutine StartCoroutine(string methodName, object value)
@@ -148,32 +117,21 @@ namespace UnityEngine
 		{
 			foreach (var c in Engine.coroutines) if (c.owner == this && c.methodName == methodName) c.done = true;
 		}
-		public void StopCoroutine(IEnumerator routine)
-		{
-			foreach (var c in Engine.coroutines) if (c.owner == this && c.stack.Contains(routine)) c.done = true;
-		}
-		public void StopCoroutine(Coroutine routine) { if (routine != null && routine.owner == this) routine.done = true; }
 		public void StopAllCoroutines() => Engine.StopCoroutines(this);
 
-		public void Invoke(string methodName, float time) => Engine.AddInvoke(this, methodName, time, 0f);
-		public void InvokeRepeating(string methodName, float time, float repeatRate) => Engine.AddInvoke(this, methodName, time, repeatRate);
-		public void CancelInvoke() { foreach (var i in Engine.invokes) if (i.owner == this) i.cancelled = true; }
+		public void Invoke(string methodName, float time) => Engine.AddInvoke(this, methodName, time);
 		public void CancelInvoke(string methodName) { foreach (var i in Engine.invokes) if (i.owner == this && i.method == methodName) i.cancelled = true; }
-		public bool IsInvoking() => Engine.invokes.Any(i => i.owner == this && !i.cancelled);
-		public bool IsInvoking(string methodName) => Engine.invokes.Any(i => i.owner == this && !i.cancelled && i.method == methodName);
 	}
 
 	public class Material : Object
 	{
-		public Color color = Color.white;
-		public Texture mainTexture;
 		public readonly Dictionary<string, Vector2> TextureOffsets = new Dictionary<string, Vector2>();
 		public readonly Dictionary<string, Vector2> TextureScales = new Dictionary<string, Vector2>();
 
 		public Material() { name = "Default-Material"; }
 		public Material(Material source)
 		{
-			name = source.name; color = source.color; mainTexture = source.mainTexture;
+			name = source.name;
 			foreach (var kv in source.TextureOffsets) TextureOffsets[kv.Key] = kv.Value;
 			foreach (var kv in source.TextureScales) TextureScales[kv.Key] = kv.Value;
 		}
@@ -181,23 +139,16 @@ namespace UnityEngine
 		public void SetTextureOffset(string propertyName, Vector2 offset) => TextureOffsets[propertyName] = offset;
 		public Vector2 GetTextureOffset(string propertyName) => TextureOffsets.TryGetValue(propertyName, out var v) ? v : Vector2.zero;
 		public void SetTextureScale(string propertyName, Vector2 scale) => TextureScales[propertyName] = scale;
-		public Vector2 GetTextureScale(string propertyName) => TextureScales.TryGetValue(propertyName, out var v) ? v : Vector2.one;
-		public Vector2 mainTextureOffset { get => GetTextureOffset("_MainTex"); set => SetTextureOffset("_MainTex", value); }
-		public Vector2 mainTextureScale { get => GetTextureScale("_MainTex"); set => SetTextureScale("_MainTex", value); }
 	}
 
 	public class Renderer : Component
 	{
 		Material material_;
-		public bool enabled = true;
 		public Material material { get => material_ ??= new Material(); set => material_ = value; }
-		public Material sharedMaterial { get => material; set => material_ = value; }
-		public bool isVisible => enabled && go != null && go.activeInHierarchy;
 
 		internal override void CopyFrom(Component src)
 		{
 			var r = (Renderer)src;
-			enabled = r.enabled;
 			material_ = r.material_ == null ? null : new Material(r.material_);
 		}
 	}
@@ -205,12 +156,8 @@ namespace UnityEngine
 	// Orthographic camera; world units map to pixels through orthographicSize (half the viewed height).
 	public class Camera : Behaviour
 	{
-		public bool orthographic = true;
 		public float orthographicSize = Screen.height / 2f;
 		public Rect rect = new Rect(0, 0, 1, 1);
-		public float depth;
-		public float fieldOfView = 60f;
-		public Color backgroundColor = Color.black;
 
 		public static Camera main
 		{
@@ -222,8 +169,6 @@ namespace UnityEngine
 		}
 		public static Camera[] allCameras => Engine.behaviours.OfType<Camera>().Where(c => !c.destroyed && c.enabled && c.go.activeInHierarchy).ToArray();
 
-		public int pixelWidth => (int)(rect.width * Screen.width);
-		public int pixelHeight => (int)(rect.height * Screen.height);
 		float Scale => rect.height * Screen.height / (2f * (orthographicSize == 0 ? 1f : orthographicSize));
 
 		public Vector3 WorldToScreenPoint(Vector3 p)
@@ -233,18 +178,10 @@ namespace UnityEngine
 				rect.y * Screen.height + rect.height * Screen.height / 2f + (p.y - c.y) * Scale, p.z - c.z);
 		}
 
-		public Vector3 ScreenToWorldPoint(Vector3 s)
-		{
-			Vector3 c = transform.position;
-			return new Vector3((s.x - rect.x * Screen.width - rect.width * Screen.width / 2f) / Scale + c.x,
-				(s.y - rect.y * Screen.height - rect.height * Screen.height / 2f) / Scale + c.y, s.z + c.z);
-		}
-
 		internal override void CopyFrom(Component src)
 		{
 			var k = (Camera)src;
-			orthographic = k.orthographic; orthographicSize = k.orthographicSize; rect = k.rect;
-			depth = k.depth; fieldOfView = k.fieldOfView; backgroundColor = k.backgroundColor;
+			orthographicSize = k.orthographicSize; rect = k.rect;
 		}
 	}
 }

@@ -15,7 +15,6 @@ namespace UnityEngine
 		public static bool Quiet;
 		public static bool QuitRequested;
 		public static bool MouseDown;
-		public static Vector3 MousePosition;
 		public static List<string> Printed = new List<string>();
 		public static List<string> Errors = new List<string>();
 		public static List<string> GuiDrawn = new List<string>();
@@ -28,14 +27,13 @@ namespace UnityEngine
 		internal static readonly List<Behaviour> behaviours = new List<Behaviour>();
 		internal static readonly List<Behaviour> pendingAwake = new List<Behaviour>();
 		internal static readonly List<Object> pendingDestroy = new List<Object>();
-		internal static readonly List<(float time, Object obj)> timedDestroy = new List<(float, Object)>();
 		internal static readonly List<Coroutine> coroutines = new List<Coroutine>();
 		internal static readonly List<InvokeEntry> invokes = new List<InvokeEntry>();
 		internal static string pendingLevel;
 
 		internal sealed class InvokeEntry
 		{
-			public MonoBehaviour owner; public string method; public float due, repeat; public bool cancelled;
+			public MonoBehaviour owner; public string method; public float due; public bool cancelled;
 		}
 
 		public static IEnumerable<GameObject> AllObjects => objects.Where(o => !o.destroyed).ToArray();
@@ -136,10 +134,10 @@ namespace UnityEngine
 				o.destroyed = true;
 				foreach (var c in o.components) c.destroyed = true;
 			}
-			objects.Clear(); behaviours.Clear(); pendingAwake.Clear(); pendingDestroy.Clear(); timedDestroy.Clear();
+			objects.Clear(); behaviours.Clear(); pendingAwake.Clear(); pendingDestroy.Clear();
 			coroutines.Clear(); invokes.Clear();
 			pendingLevel = null;
-			Building = false; QuitRequested = false; MouseDown = false; MousePosition = Vector3.zero;
+			Building = false; QuitRequested = false; MouseDown = false;
 			Printed.Clear(); Errors.Clear(); GuiDrawn.Clear();
 			GUI.clicks.Clear(); GUI.typed.Clear();
 			FrameCount = 0;
@@ -187,8 +185,7 @@ namespace UnityEngine
 				return null;
 			}
 			foreach (RequireComponent rc in type.GetCustomAttributes(typeof(RequireComponent), true))
-				foreach (var req in new[] { rc.m_Type0, rc.m_Type1, rc.m_Type2 })
-					if (req != null && go.GetComponent(req) == null) AddComponent(go, req);
+				if (go.GetComponent(rc.m_Type0) == null) AddComponent(go, rc.m_Type0);
 			Component c;
 			try { c = (Component)Activator.CreateInstance(type, true); }
 			catch (TargetInvocationException e) { LogException(e.InnerException ?? e); return null; }
@@ -246,7 +243,7 @@ namespace UnityEngine
 			var made = new List<Behaviour>();
 			GameObject CloneTree(GameObject s, Transform parent)
 			{
-				var g = new GameObject(s.name) { tag = s.tag, layer = s.layer };
+				var g = new GameObject(s.name) { tag = s.tag };
 				g.activeSelf_ = s.activeSelf_;
 				map[s] = g;
 				map[s.transform] = g.transform;
@@ -306,19 +303,16 @@ namespace UnityEngine
 
 		// ---- destroy ----
 
-		internal static void Destroy(Object obj, float delay)
+		internal static void Destroy(Object obj)
 		{
 			if (obj == null) return;
 			if (obj is Transform) { Debug.LogError("Destroying the transform component is not allowed; destroy its GameObject instead."); return; }
-			if (delay > 0) { timedDestroy.Add((Time.time + delay, obj)); return; }
 			if (obj is GameObject g) { if (g.pendingDestroy) return; g.pendingDestroy = true; }
 			if (!pendingDestroy.Contains(obj)) pendingDestroy.Add(obj);
 		}
 
 		static void ProcessDestroys()
 		{
-			foreach (var t in timedDestroy.ToArray())
-				if (Time.time >= t.time) { timedDestroy.Remove(t); Destroy(t.obj, 0f); }
 			while (pendingDestroy.Count > 0)
 			{
 				var list = pendingDestroy.ToArray();
@@ -527,14 +521,14 @@ namespace UnityEngine
 
 		// ---- invokes ----
 
-		internal static void AddInvoke(MonoBehaviour owner, string method, float delay, float repeat)
+		internal static void AddInvoke(MonoBehaviour owner, string method, float delay)
 		{
 			if (PickMethod(owner.GetType(), method, false) == null)
 			{
 				Debug.LogError("Trying to Invoke method: " + owner.GetType().Name + "." + method + " couldn't be called.");
 				return;
 			}
-			invokes.Add(new InvokeEntry { owner = owner, method = method, due = Time.time + delay, repeat = repeat });
+			invokes.Add(new InvokeEntry { owner = owner, method = method, due = Time.time + delay });
 		}
 
 		static void RunInvokes()
@@ -544,7 +538,7 @@ namespace UnityEngine
 				if (i.cancelled) continue;
 				if (i.owner.destroyed) { i.cancelled = true; continue; }
 				if (Time.time < i.due) continue;
-				if (i.repeat > 0) i.due += i.repeat; else i.cancelled = true;
+				i.cancelled = true;
 				Call(i.owner, PickMethod(i.owner.GetType(), i.method, false), null, false);
 			}
 			invokes.RemoveAll(i => i.cancelled);

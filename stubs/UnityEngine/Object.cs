@@ -13,7 +13,6 @@ namespace UnityEngine
 		internal bool destroyed;
 
 		public virtual string name { get => objName; set => objName = value; }
-		public int GetInstanceID() => id;
 		public override string ToString() => name + " (" + GetType().FullName + ")";
 		public override bool Equals(object o) => ReferenceEquals(this, o) || (o == null && destroyed);
 		public override int GetHashCode() => id;
@@ -29,11 +28,9 @@ namespace UnityEngine
 
 		internal Object ShallowCopy() { var c = (Object)MemberwiseClone(); c.id = ++nextId; return c; }
 
-		public static Object Instantiate(Object original) => Engine.Clone(original, null, null);
 		public static Object Instantiate(Object original, Vector3 position, Quaternion rotation) => Engine.Clone(original, position, rotation);
 		public static T Instantiate<T>(T original) where T : Object => (T)Engine.Clone(original, null, null);
-		public static void Destroy(Object obj) => Engine.Destroy(obj, 0f);
-		public static void Destroy(Object obj, float t) => Engine.Destroy(obj, t);
+		public static void Destroy(Object obj) => Engine.Destroy(obj);
 		public static void DestroyImmediate(Object obj) => Engine.DestroyNow(obj);
 
 		public static void DontDestroyOnLoad(Object target)
@@ -43,7 +40,6 @@ namespace UnityEngine
 		}
 
 		public static Object FindObjectOfType(Type type) => FindObjectsOfType(type).FirstOrDefault();
-		public static T FindObjectOfType<T>() where T : Object => (T)FindObjectOfType(typeof(T));
 
 		public static Object[] FindObjectsOfType(Type type)
 		{
@@ -65,7 +61,6 @@ namespace UnityEngine
 		readonly Transform transform_;
 
 		public string tag { get; set; } = "Untagged";
-		public int layer { get; set; }
 		public Transform transform => transform_;
 		public GameObject gameObject => this;
 
@@ -77,14 +72,9 @@ namespace UnityEngine
 			components.Add(transform_);
 			Engine.objects.Add(this);
 		}
-		public GameObject(string name, params Type[] components) : this(name)
-		{
-			foreach (var t in components) AddComponent(t);
-		}
 
 		// `active` is the object's own flag; an inactive parent hides its children.
 		public bool active { get => activeSelf_; set => SetActive(value); }
-		public bool activeSelf => activeSelf_;
 		public bool activeInHierarchy => !destroyed && activeSelf_ && !suspended && (transform_.parent == null || transform_.parent.gameObject.activeInHierarchy);
 		internal bool activeIgnoringSuspension => !destroyed && activeSelf_ && (transform_.parent == null || transform_.parent.gameObject.activeIgnoringSuspension);
 
@@ -101,21 +91,13 @@ namespace UnityEngine
 			Engine.RefreshTree(this);
 		}
 
-		public bool CompareTag(string t) => tag == t;
-
 		public T GetComponent<T>() => (T)(object)GetComponent(typeof(T));
 		public Component GetComponent(Type type)
 		{
 			foreach (var c in components) if (!c.destroyed && type.IsInstanceOfType(c)) return c;
 			return null;
 		}
-		public Component GetComponent(string type)
-		{
-			foreach (var c in components) if (!c.destroyed && (c.GetType().Name == type || c.GetType().FullName == type)) return c;
-			return null;
-		}
 		public T[] GetComponents<T>() => components.Where(c => !c.destroyed && c is T).Cast<T>().ToArray();
-		public Component[] GetComponents(Type type) => components.Where(c => !c.destroyed && type.IsInstanceOfType(c)).ToArray();
 
 		public T GetComponentInChildren<T>() => (T)(object)GetComponentInChildren(typeof(T));
 		public Component GetComponentInChildren(Type type)
@@ -128,21 +110,6 @@ namespace UnityEngine
 			}
 			return null;
 		}
-		public T[] GetComponentsInChildren<T>() => GetComponentsInChildren<T>(false);
-		public T[] GetComponentsInChildren<T>(bool includeInactive)
-		{
-			var list = new List<T>();
-			foreach (var g in Engine.Tree(this))
-				if (includeInactive || g.activeInHierarchy) list.AddRange(g.GetComponents<T>());
-			return list.ToArray();
-		}
-		public Component[] GetComponentsInChildren(Type type, bool includeInactive = false)
-		{
-			var list = new List<Component>();
-			foreach (var g in Engine.Tree(this))
-				if (includeInactive || g.activeInHierarchy) list.AddRange(g.GetComponents(type));
-			return list.ToArray();
-		}
 
 		public T AddComponent<T>() where T : Component => (T)AddComponent(typeof(T));
 		public Component AddComponent(Type type) => Engine.AddComponent(this, type);
@@ -151,35 +118,9 @@ namespace UnityEngine
 		public void SendMessage(string methodName, object value) => Engine.SendMessage(this, methodName, value, true, SendMessageOptions.RequireReceiver, false);
 		public void SendMessage(string methodName, SendMessageOptions options) => Engine.SendMessage(this, methodName, null, false, options, false);
 		public void SendMessage(string methodName, object value, SendMessageOptions options) => Engine.SendMessage(this, methodName, value, true, options, false);
-		public void BroadcastMessage(string methodName) => Engine.SendMessage(this, methodName, null, false, SendMessageOptions.RequireReceiver, true);
-		public void BroadcastMessage(string methodName, object parameter) => Engine.SendMessage(this, methodName, parameter, true, SendMessageOptions.RequireReceiver, true);
 		public void BroadcastMessage(string methodName, SendMessageOptions options) => Engine.SendMessage(this, methodName, null, false, options, true);
-		public void BroadcastMessage(string methodName, object parameter, SendMessageOptions options) => Engine.SendMessage(this, methodName, parameter, true, options, true);
-
-		// Finds an active object by name, or by a path such as "a/b" (a leading "/" means from a root).
-		public static GameObject Find(string name)
-		{
-			if (name == null) return null;
-			bool fromRoot = name.StartsWith("/");
-			var parts = name.Split(new[] { '/' }, StringSplitOptions.RemoveEmptyEntries);
-			if (parts.Length == 0) return null;
-			foreach (var g in Engine.objects.ToArray())
-			{
-				if (!g.activeInHierarchy || g.name != parts[parts.Length - 1]) continue;
-				Transform t = g.transform;
-				bool ok = true;
-				for (int i = parts.Length - 2; i >= 0 && ok; i--)
-				{
-					t = t.parent;
-					ok = t != null && t.name == parts[i];
-				}
-				if (ok && (!fromRoot || t.parent == null)) return g;
-			}
-			return null;
-		}
 
 		public static GameObject FindGameObjectWithTag(string tag) => FindGameObjectsWithTag(tag).FirstOrDefault();
-		public static GameObject FindWithTag(string tag) => FindGameObjectWithTag(tag);
 		public static GameObject[] FindGameObjectsWithTag(string tag) =>
 			Engine.objects.Where(g => g.activeInHierarchy && g.tag == tag).ToArray();
 	}

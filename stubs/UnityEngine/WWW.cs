@@ -20,13 +20,9 @@ namespace UnityEngine
 		string err;
 		Dictionary<string, string> headers = new Dictionary<string, string>();
 
-		public string url { get; }
-
 		public WWW(string url) : this(url, null, null) { }
-		public WWW(string url, byte[] postData) : this(url, postData, null) { }
 		public WWW(string url, byte[] postData, Hashtable headers)
 		{
-			this.url = url;
 			HttpRequestMessage req;
 			try
 			{
@@ -93,7 +89,6 @@ namespace UnityEngine
 
 		public bool isDone => done;
 		public string error => done ? err : null;
-		public byte[] bytes => done && data != null ? data : new byte[0];
 		public string text
 		{
 			get
@@ -111,8 +106,5 @@ namespace UnityEngine
 		{
 			if (!done) cancel.Cancel();
 		}
-
-		public static string EscapeURL(string s) => Uri.EscapeDataString(s);
-		public static string UnEscapeURL(string s) => Uri.UnescapeDataString(s);
 	}
 }
