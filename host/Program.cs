@@ -4,7 +4,6 @@ using System.Collections.Generic;
 using System.Globalization;
 using System.IO;
 using System.Linq;
-using System.Threading;
 using UnityEngine;
 
 public static class Program
@@ -56,11 +55,7 @@ public static class Program
 	/// <summary>About a second of frames in real time, so that web requests can come back.</summary>
 	static void RealTime(float seconds)
 	{
-		for (int i = 0; i < (int)(seconds * 30) && !Engine.QuitRequested; i++)
-		{
-			Engine.Frame();
-			Thread.Sleep(30);
-		}
+		Engine.Run(seconds);
 		// A screen loaded by the last frame gets its Start before it is printed or pressed.
 		if (Time.timeSinceLevelLoad == 0f) Engine.Frame();
 	}
@@ -88,7 +83,8 @@ public static class Program
 				Engine.ClickGuiButton(rest);
 				return null;
 			case "type":
-				Engine.TypeGuiText(int.Parse(p[1]), p.Length > 2 ? line.Substring(line.IndexOf(p[1], 5) + p[1].Length + 1) : string.Empty);
+				string[] typed = line.Split(' ', 3);
+				Engine.TypeGuiText(int.Parse(typed[1]), typed.Length > 2 ? typed[2] : string.Empty);
 				return null;
 			case "wait":
 				Engine.Run(float.Parse(p[1], CultureInfo.InvariantCulture));
@@ -189,8 +185,6 @@ public static class Program
 		if (text != null) return "\"" + text.committedText.Replace("\n", "\\n") + "\"" + Tint(text.color);
 		tk2dSprite sprite = o.GetComponent<tk2dSprite>();
 		if (sprite != null) return sprite.spriteName + Tint(sprite.color);
-		tk2dAnimatedSprite animated = o.GetComponent<tk2dAnimatedSprite>();
-		if (animated != null) return "animation " + animated.clipId + Tint(animated.color);
 		Renderer renderer = o.GetComponent<Renderer>();
 		if (renderer != null) return "texture offset " + renderer.material.GetTextureOffset("_MainTex");
 		Camera camera = o.GetComponent<Camera>();
@@ -210,7 +204,8 @@ public static class Program
 		lines.Add("== " + Application.loadedLevelName + " ==");
 		foreach (GameObject o in Engine.AllObjects.ToList())
 		{
-			if (!Shown(o) || !OnScreen(o) || o.GetComponent<Grid>() != null || o.transform.parent != null && (o.transform.parent.GetComponent<Grid>() != null || o.transform.parent.GetComponent<StageController>() != null)) continue;
+			// The board's cells and rails are printed as the grid below.
+			if (!Shown(o) || !OnScreen(o) || o.transform.parent != null && o.transform.parent.GetComponent<StageController>() != null) continue;
 			string what = Describe(o);
 			if (what != null && !(o.GetComponent<tk2dTextMesh>() != null && o.GetComponent<tk2dTextMesh>().committedText == string.Empty)) lines.Add("  " + o.name + ": " + what);
 		}

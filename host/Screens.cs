@@ -1,6 +1,4 @@
 // The host's screen builders: the objects each screen's script wires or looks up, with blank placeholder art (a sprite is its name).
-using System;
-using System.Collections.Generic;
 using System.Reflection;
 using UnityEngine;
 
@@ -134,17 +132,47 @@ public static class Screens
 		return b;
 	}
 
-	static void Camera(string name = "Main Camera")
+	static Camera MainCamera()
 	{
-		GameObject cam = Obj(name, null, MidX, MidY);
-		cam.AddComponent<Camera>();
+		return Obj("Main Camera", null, MidX, MidY).AddComponent<Camera>();
+	}
+
+	/// <summary>The Back and Next arrows of one of a picker's values (OnLevelBack, OnLevelNext...).</summary>
+	static void Arrows(GameObject root, string value, float y)
+	{
+		Button("On" + value + "Back", root, root, null, 150, y);
+		Button("On" + value + "Next", root, root, null, 618, y);
+	}
+
+	/// <summary>
+	/// A chapter picker: levelSelect holds the chapter strip (a 768-wide page a chapter, each button
+	/// sending OnLevelSelect with its number) and, below the screen, the stage panel that it slides
+	/// up 1024 to show; returns the panel.
+	/// </summary>
+	static GameObject ChapterPicker(GameObject root, GameObject levelSelect, GameObject levelButtons, tk2dSprite[] chapters, string sprite, tk2dSprite[] stages)
+	{
+		levelSelect.transform.localPosition = Vector3.zero;
+		levelButtons.transform.parent = levelSelect.transform;
+		levelButtons.transform.localPosition = Vector3.zero;
+		for (int i = 0; i < chapters.Length; i++)
+		{
+			chapters[i] = Sprite("chapter" + (i + 1), levelButtons, i * 768f + MidX, 600, sprite + (i + 1));
+			Tap(chapters[i].gameObject, root, "OnLevelSelect", (i + 1).ToString());
+		}
+		Button("OnPrevLevel", levelSelect, root, null, 60, 600);
+		Button("OnNextLevel", levelSelect, root, null, 708, 600);
+		Button("OnBackToMainMenu", levelSelect, root, null, 60, 60);
+		GameObject panel = Obj("stagePanel", levelSelect, 0, -1024f);
+		for (int i = 0; i < stages.Length; i++) stages[i] = StageButton(panel, root, i + 1, 134 + (i % 4) * 166, 820 - (i / 4) * 150);
+		Button("OnBackToChapter", panel, root, null, 60, 60);
+		return panel;
 	}
 
 	// ---------- screens ----------
 
 	static void MainMenu()
 	{
-		Camera();
+		MainCamera();
 		MainMenuController c = Script<MainMenuController>();
 		GameObject root = c.gameObject;
 		Text("lblTitle", root, "MenuTitle", MidX, 900).gameObject.AddComponent<ZoomLoop>();
@@ -173,7 +201,7 @@ public static class Screens
 
 	static void Naming()
 	{
-		Camera();
+		MainCamera();
 		NamingController c = Script<NamingController>();
 		c.textFieldStyle = new GUIStyle();
 		c.largeFont = new Font();
@@ -185,7 +213,7 @@ public static class Screens
 
 	static void Cutscenes()
 	{
-		Camera();
+		MainCamera();
 		CutscenesController c = Script<CutscenesController>();
 		GameObject root = c.gameObject;
 		// The groups are plain holders: PlayCutscene takes the first sprite and label under grpCutscene.
@@ -222,54 +250,38 @@ public static class Screens
 
 	static void CampaignSelector()
 	{
-		Camera();
+		MainCamera();
 		CampaignSelector c = Script<CampaignSelector>();
 		GameObject root = c.gameObject;
-		// objLevelSelect slides up 1024 to bring the stage panel (placed below the screen) into view.
-		c.objLevelSelect.transform.localPosition = Vector3.zero;
-		c.objLevelButtons.transform.parent = c.objLevelSelect.transform;
-		c.objLevelButtons.transform.localPosition = Vector3.zero;
 		c.btnLevels = new tk2dSprite[8];
-		c.imgFlags = new GameObject[8];
-		for (int i = 0; i < 8; i++)
-		{
-			c.btnLevels[i] = Sprite("chapter" + (i + 1), c.objLevelButtons, i * 768f + MidX, 600, "stage-select-" + (i + 1));
-			Tap(c.btnLevels[i].gameObject, root, "OnLevelSelect", (i + 1).ToString());
-			c.imgFlags[i] = Sprite("flag" + (i + 1), c.objLevelSelect, MidX, 900, "flag-" + (i + 1)).gameObject;
-		}
-		Button("OnPrevLevel", c.objLevelSelect, root, null, 60, 600);
-		Button("OnNextLevel", c.objLevelSelect, root, null, 708, 600);
-		Button("OnBackToMainMenu", c.objLevelSelect, root, null, 60, 60);
-		GameObject stages = Obj("stagePanel", c.objLevelSelect, 0, -1024f);
 		c.btnStages = new tk2dSprite[20];
-		for (int i = 0; i < 20; i++) c.btnStages[i] = StageButton(stages, root, i + 1, 134 + (i % 4) * 166, 820 - (i / 4) * 150);
+		GameObject stages = ChapterPicker(root, c.objLevelSelect, c.objLevelButtons, c.btnLevels, "stage-select-", c.btnStages);
+		c.imgFlags = new GameObject[8];
+		for (int i = 0; i < 8; i++) c.imgFlags[i] = Sprite("flag" + (i + 1), c.objLevelSelect, MidX, 900, "flag-" + (i + 1)).gameObject;
 		Under(stages, c.btnStory, c.btnLeftStages, c.btnRightStages, c.lblTrainParts.gameObject);
 		Tap(c.btnStory, root, "OnStory").transform.localPosition = new Vector3(MidX, 60, 0);
 		Tap(c.btnLeftStages, root, "OnNextStage").transform.localPosition = new Vector3(40, 480, 0);
 		Tap(c.btnRightStages, root, "OnNextStage").transform.localPosition = new Vector3(728, 480, 0);
 		c.lblTrainParts.transform.localPosition = new Vector3(MidX, 960, 0);
-		Button("OnBackToChapter", stages, root, null, 60, 60);
 		Notification(root, c.objNotification, c.btnOKNotification, c.btnCancelNotification, c.txtNotification);
 	}
 
 	static void FreePlaySelector()
 	{
-		Camera();
+		MainCamera();
 		FreePlaySelector c = Script<FreePlaySelector>();
 		GameObject root = c.gameObject;
 		Text("lblLevel", root, "FreePlayLevel", MidX, 760);
 		Text("lblStage", root, "FreePlayStage", MidX, 560);
-		Button("OnLevelBack", root, root, null, 150, 700);
-		Button("OnLevelNext", root, root, null, 618, 700);
-		Button("OnStageBack", root, root, null, 150, 500);
-		Button("OnStageNext", root, root, null, 618, 500);
+		Arrows(root, "Level", 700);
+		Arrows(root, "Stage", 500);
 		Tap(c.btnGo, root, "OnGo");
 		Button("OnBack", root, root, null, 60, 60);
 	}
 
 	static void RandomSelector()
 	{
-		Camera();
+		MainCamera();
 		RandomSelector c = Script<RandomSelector>();
 		GameObject root = c.gameObject;
 		UnityEngine.Object.Destroy(c.txtNotice.GetComponent<tk2dSprite>());
@@ -277,60 +289,43 @@ public static class Screens
 		Text("lblHorizontal", root, "RandomWidth", MidX, 800);
 		Text("lblVertical", root, "RandomHeight", MidX, 650);
 		Text("lblPairs", root, "RandomPairs", MidX, 500);
-		Button("OnHorizontalBack", root, root, null, 150, 760);
-		Button("OnHorizontalNext", root, root, null, 618, 760);
-		Button("OnVerticalBack", root, root, null, 150, 610);
-		Button("OnVerticalNext", root, root, null, 618, 610);
-		Button("OnPairBack", root, root, null, 150, 460);
-		Button("OnPairNext", root, root, null, 618, 460);
+		Arrows(root, "Horizontal", 760);
+		Arrows(root, "Vertical", 610);
+		Arrows(root, "Pair", 460);
 		Tap(c.btnGenerate, root, "OnGeneratePuzzle");
 		Button("OnBack", root, root, null, 60, 60);
 	}
 
 	static void SecretSelector()
 	{
-		Camera();
+		MainCamera();
 		SecretSelector c = Script<SecretSelector>();
 		GameObject root = c.gameObject;
-		c.objLevelSelect.transform.localPosition = Vector3.zero;
-		c.objLevelButtons.transform.parent = c.objLevelSelect.transform;
-		c.objLevelButtons.transform.localPosition = Vector3.zero;
 		c.btnLevels = new tk2dSprite[7];
-		for (int i = 0; i < 7; i++)
-		{
-			c.btnLevels[i] = Sprite("bonus" + (i + 1), c.objLevelButtons, i * 768f + MidX, 600, "secret-" + (i + 1));
-			Tap(c.btnLevels[i].gameObject, root, "OnLevelSelect", (i + 1).ToString());
-			// The children RefreshChapterIcons shows on an open chapter.
-			Sprite("title" + (i + 1), c.btnLevels[i].gameObject, 0, -120, "secret-title-" + (i + 1));
-		}
-		Button("OnPrevLevel", c.objLevelSelect, root, null, 60, 600);
-		Button("OnNextLevel", c.objLevelSelect, root, null, 708, 600);
-		Button("OnBackToMainMenu", c.objLevelSelect, root, null, 60, 60);
-		Button("OnFreeGames", c.objLevelSelect, root, null, 708, 60);
-		GameObject stages = Obj("stagePanel", c.objLevelSelect, 0, -1024f);
 		c.btnStages = new tk2dSprite[20];
-		for (int i = 0; i < 20; i++) c.btnStages[i] = StageButton(stages, root, i + 1, 134 + (i % 4) * 166, 820 - (i / 4) * 150);
+		GameObject stages = ChapterPicker(root, c.objLevelSelect, c.objLevelButtons, c.btnLevels, "secret-", c.btnStages);
+		// The children RefreshChapterIcons shows on an open chapter.
+		for (int i = 0; i < 7; i++) Sprite("title" + (i + 1), c.btnLevels[i].gameObject, 0, -120, "secret-title-" + (i + 1));
+		Button("OnFreeGames", c.objLevelSelect, root, null, 708, 60);
 		Under(stages, c.lblStarsCollected);
 		c.lblStarsCollected.transform.localPosition = new Vector3(MidX, 960, 0);
-		Button("OnBackToChapter", stages, root, null, 60, 60);
 		Notification(root, c.objNotification, c.btnOKNotification, c.btnCancelNotification, c.txtNotification);
 	}
 
 	static void DuelSelector()
 	{
-		Camera();
+		MainCamera();
 		DuelSelector c = Script<DuelSelector>();
 		GameObject root = c.gameObject;
 		Text("lblDifficulty", root, "DuelSize", MidX, 760);
-		Button("OnDifficultyBack", root, root, null, 150, 600);
-		Button("OnDifficultyNext", root, root, null, 618, 600);
+		Arrows(root, "Difficulty", 600);
 		Button("OnDuelGo", root, root, null, MidX, 300);
 		Button("OnBack", root, root, null, 60, 60);
 	}
 
 	static void Game()
 	{
-		Camera();
+		MainCamera();
 		// The board, with the rail prefabs kept under an inactive holder.
 		StageController stage = Script<StageController>("Stage", MidX, 560);
 		stage.gameObject.tag = "StageController";
@@ -387,7 +382,7 @@ public static class Screens
 
 	static void Shop()
 	{
-		Camera();
+		MainCamera();
 		ShopController c = Script<ShopController>();
 		GameObject root = c.gameObject;
 		string[] descriptions = { "InAppDescExtras", "InAppDescAll", "InAppDescChina", "InAppDescJapan", "InAppDescUSA", "InAppDescUK", "InAppDescItaly", "InAppDescIndonesia", "InAppDescIndia", "InAppDescBrazil", "InAppDescGenerator", "InAppDescAdUnlock" };
@@ -418,7 +413,7 @@ public static class Screens
 
 	static void Settings()
 	{
-		Camera();
+		MainCamera();
 		OptionsController c = Script<OptionsController>();
 		GameObject root = c.gameObject;
 		Text("lblTitle", root, "SettingsTitle", MidX, 950, true);
@@ -440,23 +435,20 @@ public static class Screens
 
 	static void Credits()
 	{
-		GameObject main = Obj("Main Camera", null, MidX, MidY);
-		main.AddComponent<Camera>();
+		Camera main = MainCamera();
 		CreditsController c = Script<CreditsController>();
 		Text("lblCredits", c.gameObject, "CreditsText", MidX, 700, true);
 		Button("OnMainMenu", c.gameObject, c.gameObject, null, 60, 60);
 		// A second camera shows the scrolling credits in a window of the screen.
-		GameObject window = Obj("CreditsCamera", null, MidX, MidY);
-		window.AddComponent<Camera>();
-		Viewport viewport = window.AddComponent<Viewport>();
-		viewport.sourceCamera = main.GetComponent<Camera>();
+		Viewport viewport = Obj("CreditsCamera", null, MidX, MidY).AddComponent<Viewport>();
+		viewport.sourceCamera = main;
 		viewport.topLeft = Obj("topLeft", c.gameObject, 100, 900).transform;
 		viewport.bottomRight = Obj("bottomRight", c.gameObject, 668, 300).transform;
 	}
 
 	static void Garage()
 	{
-		Camera();
+		MainCamera();
 		GarageController c = Script<GarageController>();
 		GameObject root = c.gameObject;
 		c.locoButtons = new tk2dSprite[12];
@@ -472,19 +464,16 @@ public static class Screens
 
 	static void WebServiceDemo()
 	{
-		Camera();
-		GameObject root = Obj("Test2", null, 0, 0);
-		Test2 demo = root.AddComponent<Test2>();
-		foreach (FieldInfo f in typeof(Test2).GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic))
-		{
-			if (f.FieldType == typeof(Texture)) f.SetValue(demo, new Texture { name = f.Name });
-			else if (f.FieldType == typeof(Texture[])) f.SetValue(demo, new Texture[] { new Texture { name = "busy-1" }, new Texture { name = "busy-2" } });
-		}
+		MainCamera();
+		Test2 demo = Obj("Test2", null, 0, 0).AddComponent<Test2>();
+		demo.MeltatorTexture = new Texture { name = "MeltatorTexture" };
+		demo.WWWTexture = new Texture { name = "WWWTexture" };
+		demo.BusyTexture = new Texture[] { new Texture { name = "busy-1" }, new Texture { name = "busy-2" } };
 	}
 
 	static void PostScoreScreen()
 	{
-		Camera();
+		MainCamera();
 		Obj("PostScore", null, 0, 0).AddComponent<PostScore>();
 	}
 }

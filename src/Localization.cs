@@ -5,15 +5,19 @@ using System.Collections.Generic;
 /// Holds the texts of the current language, read from a "Key = Value" file in Resources named
 /// after the language. Labels ask Get(key); a missing key returns the key itself.
 /// </summary>
-public class Localization : MonoBehaviour
+public class Localization : SingletonMonoBehaviour<Localization>
 {
-	public static Localization instance;
+	public static Localization instance {
+		get {
+			return Instance;
+		}
+	}
 	
 	public string startingLanguage = "English";
 	
 	/// <summary>
-	/// Language files known in advance, in the same order as fontSets. A language found here is
-	/// read from its asset; any other is loaded from Resources by name.
+	/// The language assets, in the same order as fontSets; labels find the current language's
+	/// fonts by its position here.
 	/// </summary>
 	public TextAsset[] languages = new TextAsset[0];
 	
@@ -29,19 +33,7 @@ public class Localization : MonoBehaviour
 			return mLanguage;
 		}
 		set{
-			TextAsset asset = null;
-			foreach (TextAsset language in languages)
-			{
-				if (language != null && language.name == value)
-				{
-					asset = language;
-				}
-			}
-			if (asset == null)
-			{
-				asset = Resources.Load(value, typeof(TextAsset)) as TextAsset;
-			}
-			
+			TextAsset asset = Resources.Load(value, typeof(TextAsset)) as TextAsset;
 			if (asset == null)
 			{
 				Debug.LogError("Language file not found: " + value);
@@ -56,18 +48,14 @@ public class Localization : MonoBehaviour
 		}
 	}
 	
-	void Awake ()
+	protected override void Awake ()
 	{
-		if (instance != null && instance != this)
+		base.Awake();
+		
+		if (instance == this)
 		{
-			Destroy(this.gameObject);
-			return;
+			currentLanguage = startingLanguage;
 		}
-		
-		instance = this;
-		DontDestroyOnLoad(this.gameObject);
-		
-		currentLanguage = startingLanguage;
 	}
 	
 	// Kept objects are enabled again after each scene loads, so the new scene's loaders are

@@ -1,4 +1,4 @@
-// Stand-in for Easy Save 2 (ES2): a working replacement keeping the values as JSON in files under Application.persistentDataPath.
+// Stand-in for Easy Save 2 (ES2): a working replacement keeping the values as JSON in one file under Application.persistentDataPath.
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -6,20 +6,16 @@ using Newtonsoft.Json.Linq;
 using UnityEngine;
 
 /// <summary>
-/// An identifier is "key" (kept in the file save.json) or "file?tag=key". Every call reads the file
+/// Each key is kept in the file save.json. Every call reads the file
 /// again, so a second start of the program finds what the first saved.
 /// </summary>
 public static class ES2
 {
-	public const string DefaultFile = "save.json";
+	const string DefaultFile = "save.json";
 
-	static string Locate(string identifier, out string tag)
+	static string Locate()
 	{
-		string file = DefaultFile;
-		tag = identifier;
-		int q = identifier.IndexOf("?tag=", StringComparison.Ordinal);
-		if (q >= 0) { file = identifier.Substring(0, q); tag = identifier.Substring(q + 5); }
-		return Path.Combine(Application.persistentDataPath ?? "", file);
+		return Path.Combine(Application.persistentDataPath ?? "", DefaultFile);
 	}
 
 	static JObject Read(string path)
@@ -30,10 +26,9 @@ public static class ES2
 
 	public static void Save<T>(T param, string identifier)
 	{
-		string tag;
-		string path = Locate(identifier, out tag);
+		string path = Locate();
 		JObject data = Read(path);
-		data[tag] = param == null ? JValue.CreateNull() : JToken.FromObject(param);
+		data[identifier] = param == null ? JValue.CreateNull() : JToken.FromObject(param);
 		try
 		{
 			string dir = Path.GetDirectoryName(Path.GetFullPath(path));
@@ -46,16 +41,14 @@ public static class ES2
 
 	public static bool Exists(string identifier)
 	{
-		string tag;
-		string path = Locate(identifier, out tag);
-		return File.Exists(path) && Read(path)[tag] != null;
+		string path = Locate();
+		return File.Exists(path) && Read(path)[identifier] != null;
 	}
 
 	public static T Load<T>(string identifier)
 	{
-		string tag;
-		string path = Locate(identifier, out tag);
-		JToken token = Read(path)[tag];
+		string path = Locate();
+		JToken token = Read(path)[identifier];
 		if (token == null) throw new ES2Exception("No data for " + identifier + " in " + path);
 		try { return token.ToObject<T>(); }
 		catch (Exception e) { throw new ES2Exception("Cannot load " + identifier + ": " + e.Message); }

@@ -19,7 +19,7 @@ public static class GoogleIAB
 	public static void TestReset() { recorded.Clear(); }
 
 	/// <summary>The small price list: "$4.99" for an id ending in "ultimate", "$0.99" for any other.</summary>
-	public static string PriceOf(string productId)
+	internal static string PriceOf(string productId)
 	{
 		return productId != null && productId.EndsWith("ultimate") ? "$4.99" : "$0.99";
 	}

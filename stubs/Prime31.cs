@@ -19,53 +19,40 @@ namespace Prime31
 	{
 		public static void logObject(object obj)
 		{
-			Debug.Log(Describe(obj));
-		}
-
-		static string Describe(object obj)
-		{
-			if (obj is Dictionary<string, object> dict)
-			{
-				List<string> parts = new List<string>();
-				foreach (KeyValuePair<string, object> kv in dict) parts.Add(kv.Key + ": " + Describe(kv.Value));
-				return "{ " + string.Join(", ", parts) + " }";
-			}
-			return obj == null ? "null" : obj.ToString();
+			Debug.Log(JSON.JsonEncode(obj));
 		}
 	}
 
 	/// <summary>
-	/// The local Facebook account: login opens a session (sessionOpenedEvent) unless FailNextLogin;
-	/// the "me" graph request answers a Dictionary with "id" and "name"; a post prints
+	/// The local Facebook account: login signs in the machine's user (sessionOpenedEvent) unless FailNextLogin;
+	/// the "me" graph request answers a Dictionary with that account's "id" and "name" (both the user name); a post prints
 	/// "FACEBOOK POST text" and completes without error unless FailNextPost or no session is open.
 	/// </summary>
 	public static class FacebookCombo
 	{
-		public const string LocalUserId = "100001";
-		public const string LocalUserName = "Local Player";
-
 		/// <summary>For tests: the next login fails (loginFailedEvent).</summary>
 		public static bool FailNextLogin;
 		/// <summary>For tests: the next post completes with an error.</summary>
 		public static bool FailNextPost;
 
-		internal static bool sessionOpen;
+		/// <summary>The signed-in account's name (null when signed out).</summary>
+		internal static string account;
 
 		public static void init() { }
 
-		public static bool isSessionValid() { return sessionOpen; }
+		public static bool isSessionValid() { return account != null; }
 
 		public static void login()
 		{
 			bool fail = FailNextLogin;
 			FailNextLogin = false;
-			sessionOpen = !fail;
+			account = fail ? null : Environment.UserName;
 			if (fail) PluginCallbacks.Post(() => FacebookManager.RaiseLoginFailed(new P31Error("Login failed")));
 			else PluginCallbacks.Post(FacebookManager.RaiseSessionOpened);
 		}
 
 		/// <summary>For tests: closes the session and clears the fail flags.</summary>
-		public static void Reset() { sessionOpen = false; FailNextLogin = false; FailNextPost = false; }
+		public static void Reset() { account = null; FailNextLogin = false; FailNextPost = false; }
 	}
 
 	public class Facebook
@@ -74,16 +61,13 @@ namespace Prime31
 
 		public void graphRequest(string graphPath, HTTPVerb httpMethod, Action<string, object> completionHandler)
 		{
-			if (!FacebookCombo.sessionOpen)
+			string account = FacebookCombo.account;
+			if (account == null)
 			{
 				PluginCallbacks.Post(() => completionHandler("No open session", null));
 				return;
 			}
-			object result = null;
-			if (graphPath == "me")
-				result = new Dictionary<string, object> { { "id", FacebookCombo.LocalUserId }, { "name", FacebookCombo.LocalUserName } };
-			else
-				result = new Dictionary<string, object>();
+			object result = new Dictionary<string, object> { { "id", account }, { "name", account } };
 			PluginCallbacks.Post(() => completionHandler(null, result));
 		}
 
@@ -92,8 +76,9 @@ namespace Prime31
 			Engine.Print("FACEBOOK POST " + message);
 			bool fail = FacebookCombo.FailNextPost;
 			FacebookCombo.FailNextPost = false;
-			string error = !FacebookCombo.sessionOpen ? "No open session" : fail ? "Post failed" : null;
-			object result = error == null ? new Dictionary<string, object> { { "id", FacebookCombo.LocalUserId + "_1" } } : null;
+			string account = FacebookCombo.account;
+			string error = account == null ? "No open session" : fail ? "Post failed" : null;
+			object result = error == null ? new Dictionary<string, object> { { "id", account + "_post" } } : null;
 			PluginCallbacks.Post(() => { if (completionHandler != null) completionHandler(error, result); });
 		}
 	}
@@ -117,46 +102,46 @@ namespace Prime31
 	}
 
 	/// <summary>
-	/// The local Twitter account: not logged in at first; showLoginDialog logs in (loginSucceededEvent)
+	/// The local Twitter account: not logged in at first; showLoginDialog logs in the machine's user (loginSucceededEvent)
 	/// unless FailNextLogin; a status update prints "TWITTER POST text" and raises requestDidFinishEvent,
 	/// or requestDidFailEvent when FailNextPost is set or nobody is logged in.
 	/// </summary>
 	public static class TwitterCombo
 	{
-		public const string LocalUserName = "localplayer";
-
 		/// <summary>For tests: the next login fails (loginFailedEvent).</summary>
 		public static bool FailNextLogin;
 		/// <summary>For tests: the next status update fails (requestDidFailEvent).</summary>
 		public static bool FailNextPost;
 
-		static bool loggedIn;
+		/// <summary>The logged-in account's name (null when logged out).</summary>
+		static string account;
 
 		public static void init(string consumerKey, string consumerSecret) { }
 
-		public static bool isLoggedIn() { return loggedIn; }
+		public static bool isLoggedIn() { return account != null; }
 
 		public static void showLoginDialog()
 		{
 			Engine.Print("TWITTER LOGIN");
 			bool fail = FailNextLogin;
 			FailNextLogin = false;
-			loggedIn = !fail;
+			account = fail ? null : Environment.UserName;
+			string name = account;
 			if (fail) PluginCallbacks.Post(() => TwitterManager.RaiseLoginFailed("Login cancelled"));
-			else PluginCallbacks.Post(() => TwitterManager.RaiseLoginSucceeded(LocalUserName));
+			else PluginCallbacks.Post(() => TwitterManager.RaiseLoginSucceeded(name));
 		}
 
 		public static void postStatusUpdate(string status)
 		{
 			Engine.Print("TWITTER POST " + status);
-			bool fail = FailNextPost || !loggedIn || string.IsNullOrEmpty(status);
+			bool fail = FailNextPost || account == null || string.IsNullOrEmpty(status);
 			FailNextPost = false;
 			if (fail) PluginCallbacks.Post(() => TwitterManager.RaiseRequestFailed("Status update failed"));
 			else PluginCallbacks.Post(() => TwitterManager.RaiseRequestFinished(new Dictionary<string, object> { { "text", status } }));
 		}
 
 		/// <summary>For tests: logs out and clears the fail flags.</summary>
-		public static void Reset() { loggedIn = false; FailNextLogin = false; FailNextPost = false; }
+		public static void Reset() { account = null; FailNextLogin = false; FailNextPost = false; }
 	}
 
 	public static class TwitterManager

@@ -5,26 +5,29 @@ using System.Collections.Generic;
 using UnityEngine;
 
 /// <summary>
-/// The item group holds the small price list below; a product query returns it, a purchase always
-/// fails as unpaid, and restore returns only the purchases a test recorded.
+/// The item group holds the small price list below; a product query returns it,
+/// a purchase always fails as unpaid, and restore returns only the purchases a test recorded.
 /// </summary>
 public static class IAPSamsung
 {
-	static readonly List<string> recorded = new List<string>();
+	static readonly HashSet<string> recorded = new HashSet<string>();
 
-	/// <summary>The group's items: numbered ids 000000062364 to 000000062374 (as the game's catalogue has them), "$0.99" each.</summary>
+	/// <summary>The group's items: numbered ids 000000062364 to 000000062374 (as the game's catalogue has them), priced as Google's list prices by id.</summary>
 	public static readonly List<IAPSamsungItem> Catalogue = MakeCatalogue();
 
 	static List<IAPSamsungItem> MakeCatalogue()
 	{
 		List<IAPSamsungItem> items = new List<IAPSamsungItem>();
 		for (long n = 62364; n <= 62374; n++)
-			items.Add(new IAPSamsungItem { ProductID = n.ToString("D12"), Name = "Item " + n, Description = "", Price = "$0.99" });
+		{
+			string id = n.ToString("D12");
+			items.Add(new IAPSamsungItem { ProductID = id, Name = "Item " + n, Description = "", Price = GoogleIAB.PriceOf(id) });
+		}
 		return items;
 	}
 
 	/// <summary>For tests only: records that the store holds a purchase of productId. Nothing else may call it.</summary>
-	public static void TestRecordPurchase(string productId) { if (!recorded.Contains(productId)) recorded.Add(productId); }
+	public static void TestRecordPurchase(string productId) { recorded.Add(productId); }
 
 	/// <summary>For tests only: forgets every recorded purchase.</summary>
 	public static void TestReset() { recorded.Clear(); }
@@ -35,7 +38,7 @@ public static class IAPSamsung
 
 	public static void requestProductData(int count)
 	{
-		List<IAPSamsungItem> items = Catalogue.GetRange(0, Math.Min(Math.Max(count, 0), Catalogue.Count));
+		List<IAPSamsungItem> items = new List<IAPSamsungItem>(Catalogue);
 		PluginCallbacks.Post(() => IAPSamsungManager.RaiseItemInfo(items));
 	}
 
@@ -47,12 +50,7 @@ public static class IAPSamsung
 
 	public static void requestPurchasedItems(int count)
 	{
-		List<IAPSamsungItem> owned = new List<IAPSamsungItem>();
-		foreach (string id in recorded)
-		{
-			IAPSamsungItem item = Catalogue.Find(i => i.ProductID == id);
-			owned.Add(item ?? new IAPSamsungItem { ProductID = id, Name = id, Description = "", Price = "$0.99" });
-		}
+		List<IAPSamsungItem> owned = Catalogue.FindAll(i => recorded.Contains(i.ProductID));
 		Engine.Print("STORE RESTORE " + owned.Count + " purchases");
 		PluginCallbacks.Post(() => IAPSamsungManager.RaisePurchasedItems(owned));
 	}

@@ -1,13 +1,12 @@
 // Stand-in for the iTween tweening plug-in: a small working tween component (move, move by, scale from, punch scale, value) with linear easing.
 using System;
 using System.Collections;
-using System.Collections.Generic;
 using UnityEngine;
 
 /// <summary>
 /// Each call adds one iTween component to the target. It waits "delay", then runs "time" seconds
 /// (scaled time, or real time with "ignoretimescale"), calls "onupdate" each frame (a value tween
-/// passes its float) on "onupdatetarget" or the target, and at the end sends "oncomplete" to
+/// passes its float) on the target, and at the end sends "oncomplete" to
 /// "oncompletetarget" or the target. "looptype" pingPong repeats forever. A new tween of the
 /// same kind (move, scale or value) on the same object replaces the running one.
 /// </summary>
@@ -15,8 +14,6 @@ public class iTween : MonoBehaviour
 {
 	public enum EaseType { linear, easeOutCubic, easeInExpo, easeOutExpo, easeOutBounce, easeOutElastic }
 	public enum LoopType { none, pingPong }
-
-	static readonly List<iTween> running = new List<iTween>();
 
 	public string kind;      // "move", "moveby", "scalefrom", "punchscale", "value"
 	Hashtable args;
@@ -43,9 +40,8 @@ public class iTween : MonoBehaviour
 	static void Launch(GameObject target, Hashtable args, string kind)
 	{
 		if (target == null) return;
-		running.RemoveAll(t => t == null || t.done);
-		foreach (iTween old in running.ToArray())
-			if (old.gameObject == target && Group(old.kind) == Group(kind)) old.Kill();
+		foreach (iTween old in target.GetComponents<iTween>())
+			if (!old.done && Group(old.kind) == Group(kind)) old.Kill();
 		iTween tw = target.AddComponent<iTween>();
 		tw.kind = kind;
 		tw.args = args ?? new Hashtable();
@@ -54,13 +50,12 @@ public class iTween : MonoBehaviour
 		tw.islocal = tw.args["islocal"] is bool b && b;
 		tw.ignoreTimeScale = tw.args["ignoretimescale"] is bool g && g;
 		tw.loopType = tw.args["looptype"] is LoopType lt ? lt : LoopType.none;
-		running.Add(tw);
 		if (kind == "scalefrom" && tw.delay <= 0f) { tw.Begin(); tw.Apply(0f); }
 	}
 
 	float Float(string key, float fallback)
 	{
-		return args.ContainsKey(key) && args[key] != null ? Convert.ToSingle(args[key]) : fallback;
+		return args[key] != null ? Convert.ToSingle(args[key]) : fallback;
 	}
 
 	Vector3 Replace(Vector3 v)
@@ -126,9 +121,8 @@ public class iTween : MonoBehaviour
 		}
 		string onupdate = args["onupdate"] as string;
 		if (string.IsNullOrEmpty(onupdate)) return;
-		GameObject receiver = args["onupdatetarget"] as GameObject ?? gameObject;
-		if (kind == "value") receiver.SendMessage(onupdate, from.x + (to.x - from.x) * t, SendMessageOptions.DontRequireReceiver);
-		else receiver.SendMessage(onupdate, SendMessageOptions.DontRequireReceiver);
+		if (kind == "value") gameObject.SendMessage(onupdate, from.x + (to.x - from.x) * t, SendMessageOptions.DontRequireReceiver);
+		else gameObject.SendMessage(onupdate, SendMessageOptions.DontRequireReceiver);
 	}
 
 	void Update()
@@ -152,7 +146,6 @@ public class iTween : MonoBehaviour
 		string oncomplete = args["oncomplete"] as string;
 		if (string.IsNullOrEmpty(oncomplete)) return;
 		GameObject receiver = args["oncompletetarget"] as GameObject ?? gameObject;
-		if (args.ContainsKey("oncompleteparams")) receiver.SendMessage(oncomplete, args["oncompleteparams"], SendMessageOptions.DontRequireReceiver);
-		else receiver.SendMessage(oncomplete, SendMessageOptions.DontRequireReceiver);
+		receiver.SendMessage(oncomplete, SendMessageOptions.DontRequireReceiver);
 	}
 }

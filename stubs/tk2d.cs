@@ -29,11 +29,10 @@ public class tk2dSprite : MonoBehaviour
 	public int spriteId;
 	public Color color = Color.white;
 
-	/// <summary>The name of the shown sprite (for the printed screen); setting it shows that sprite.</summary>
+	/// <summary>The name of the shown sprite (for the printed screen).</summary>
 	public string spriteName
 	{
 		get { return tk2dSpriteCollectionData.GetSpriteName(spriteId); }
-		set { spriteId = GetSpriteIdByName(value); }
 	}
 
 	public int GetSpriteIdByName(string name)
@@ -70,7 +69,7 @@ public class tk2dTextMesh : MonoBehaviour
 	}
 }
 
-/// <summary>An animated sprite: its clip plays for clipLength seconds (from Start or Play), then animationCompleteDelegate is called.</summary>
+/// <summary>An animated sprite: its clip plays for clipLength seconds from Start, then animationCompleteDelegate is called.</summary>
 public class tk2dAnimatedSprite : tk2dSprite
 {
 	public delegate void AnimationCompleteDelegate(tk2dAnimatedSprite sprite, int clipId);
@@ -79,7 +78,6 @@ public class tk2dAnimatedSprite : tk2dSprite
 
 	public int clipId;
 	public float clipLength = 1f;
-	public bool playAutomatically = true;
 	public AnimationCompleteDelegate animationCompleteDelegate;
 
 	bool playing;
@@ -92,11 +90,10 @@ public class tk2dAnimatedSprite : tk2dSprite
 		return id;
 	}
 
-	public void Play() { playing = true; clipTime = 0f; }
-
 	void Start()
 	{
-		if (playAutomatically) Play();
+		playing = true;
+		clipTime = 0f;
 	}
 
 	void Update()

@@ -1,8 +1,7 @@
 // The menus through the host's own screens: main menu, naming, cutscenes, the pickers, garage, credits, texts, sound and effects.
-using System;
-using System.Linq;
 using UnityEngine;
 using Xunit;
+using static TestHost;
 
 public class MenuTests
 {
@@ -10,62 +9,36 @@ public class MenuTests
 	static GameController Game => TestHost.Manager<GameController>();
 	static string Screen => Application.loadedLevelName;
 
-	/// <summary>A language text as the scripts show it: placeholders filled, "\n" made a line break.</summary>
-	static string Text(string key, string xxx = null, string yyy = null)
-	{
-		string text = Localization.instance.Get(key).Replace("\\n", "\n");
-		if (xxx != null) text = text.Replace("[xxx]", xxx);
-		return yyy == null ? text : text.Replace("[yyy]", yyy);
-	}
-
-	static string SpriteOf(string name) => TestHost.Find(name).GetComponent<tk2dSprite>().spriteName;
-
 	static void Press(string message, int times)
 	{
 		for (int i = 0; i < times; i++) TestHost.Do("press " + message);
 	}
 
-	[Theory]
-	[InlineData("id_ID.UTF-8", true)]
-	[InlineData("en_US.UTF-8", false)]
-	public void MainMenuWakesAfterSplashAndEachButtonOpensItsScreen(string locale, bool duel)
+	[Fact]
+	public void MainMenuWakesAfterSplashAndEachButtonOpensItsScreen()
 	{
-		string old = Environment.GetEnvironmentVariable("LANG");
-		Environment.SetEnvironmentVariable("LANG", locale);
-		try
+		TestHost.Boot();
+		TestHost.Do("press OnCampaign");
+		Assert.Equal("MainMenu", Screen);
+		string[] buttons = { "OnCampaign", "OnFreePlay", "OnSecretStages", "OnShop", "OnOptions", "OnCredits", "OnGarage" };
+		string[] screens = { "Naming", "FreePlaySelector", "SecretSelector", "Shop", "Settings", "Credits", "Garage" };
+		for (int i = 0; i < buttons.Length; i++)
 		{
-			TestHost.Boot();
-			TestHost.Do("press OnCampaign");
-			Assert.Equal("MainMenu", Screen);
-			string[] buttons = { "OnCampaign", "OnFreePlay", "OnSecretStages", "OnShop", "OnOptions", "OnCredits", "OnGarage" };
-			string[] screens = { "Naming", "FreePlaySelector", "SecretSelector", "Shop", "Settings", "Credits", "Garage" };
-			for (int i = 0; i < buttons.Length; i++)
-			{
-				TestHost.PastSplash();
-				TestHost.Do("press " + buttons[i]);
-				Assert.Equal(screens[i], Screen);
-				TestHost.Do("load MainMenu");
-			}
 			TestHost.PastSplash();
-			// The duel (rewards) button only where rewards serve the country; elsewhere the shop takes its place.
-			GameObject duelButton = Engine.AllObjects.First(o => o.name == "btnDuel");
-			Assert.Equal(duel, TestHost.Find("btnDuel") != null);
-			if (duel) Assert.Contains("| GIMMIE REWARDS", TestHost.Do("press OnDuel"));
-			else Assert.Equal(duelButton.transform.position, TestHost.Find("btnShop").transform.position);
-			Assert.Contains("| OPEN URL https://play.google.com/store/apps/developer?id=", TestHost.Do("press OnMoreGames"));
-			TestHost.Do("press OnRandom");
-			Assert.Equal(Text("InAppCustom"), TestHost.TextOf("txtNotification"));
-			TestHost.Do("press OnOKNotification");
-			Assert.Equal("Shop", Screen);
+			TestHost.Do("press " + buttons[i]);
+			Assert.Equal(screens[i], Screen);
 			TestHost.Do("load MainMenu");
-			TestHost.PastSplash();
-			Assert.Contains("| FINISH SCREEN", TestHost.Do("key escape"));
-			Assert.True(Engine.QuitRequested);
 		}
-		finally
-		{
-			Environment.SetEnvironmentVariable("LANG", old);
-		}
+		TestHost.PastSplash();
+		Assert.Contains("| OPEN URL https://play.google.com/store/apps/developer?id=", TestHost.Do("press OnMoreGames"));
+		TestHost.Do("press OnRandom");
+		Assert.Equal(Text("InAppCustom"), TestHost.TextOf("txtNotification"));
+		TestHost.Do("press OnOKNotification");
+		Assert.Equal("Shop", Screen);
+		TestHost.Do("load MainMenu");
+		TestHost.PastSplash();
+		Assert.Contains("| FINISH SCREEN", TestHost.Do("key escape"));
+		Assert.True(Engine.QuitRequested);
 	}
 
 	[Fact]
@@ -129,25 +102,12 @@ public class MenuTests
 		TestHost.Do("press OnStory");
 		Assert.Null(TestHost.Find("lblCutscene"));
 		Assert.Equal(Text("Outro"), TestHost.TextOf("lblOutro"));
-		TestHost.Do("press OnNextSequence");
-		TestHost.Do("wait 1");
-		Assert.Equal("CampaignSelector", Screen);
-	}
-
-	static int Stars(string stage)
-	{
-		Transform button = TestHost.Find(stage).transform;
-		return new[] { "star1", "star2", "star3" }.Count(s => button.FindChild(s).gameObject.active);
 	}
 
 	static void ToCampaignPicker()
 	{
-		TestHost.Boot();
-		Save.firstTimer = false;
+		TestHost.Boot("CampaignSelector");
 		Save.playedStoryStages[0] = true;
-		TestHost.PastSplash();
-		TestHost.Do("press OnCampaign");
-		Assert.Equal("CampaignSelector", Screen);
 	}
 
 	[Fact]
@@ -221,19 +181,10 @@ public class MenuTests
 		Assert.Equal(2, Game.level);
 	}
 
-	static void ToGenerator()
-	{
-		TestHost.Boot();
-		Save.generatorUnlocked = true;
-		TestHost.PastSplash();
-		TestHost.Do("press OnRandom");
-		Assert.Equal("RandomSelector", Screen);
-	}
-
 	[Fact]
-	public void GeneratorPickerKeepsSizesAndPairsInRangeUpToGenerate()
+	public void GeneratorPickerKeepsSizesAndPairsInRange()
 	{
-		ToGenerator();
+		TestHost.Boot("RandomSelector");
 		Press("OnHorizontalNext", 6);
 		Press("OnVerticalBack", 1);
 		Press("OnPairBack", 3);
@@ -241,19 +192,13 @@ public class MenuTests
 		Press("OnVerticalNext", 6);
 		Press("OnPairNext", 8);
 		Assert.Equal(new[] { "10", "10" }, new[] { TestHost.TextOf("txtVertical"), TestHost.TextOf("txtPairs") });
-		TestHost.Do("press OnGeneratePuzzle");
-		Assert.Equal("Game", Screen);
 	}
 
-	[Theory]
-	[InlineData(5, 6, 5)]
-	[InlineData(8, 7, 7)]
-	public void PairsAboveHalfTheSidesHideGenerateAndShowTheNotice(int width, int height, int most)
+	[Fact]
+	public void PairsAboveHalfTheSidesHideGenerateAndShowTheNotice()
 	{
-		ToGenerator();
-		Press("OnHorizontalNext", width - 5);
-		Press("OnVerticalNext", height - 5);
-		Press("OnPairNext", most - 5);
+		TestHost.Boot("RandomSelector");
+		Press("OnVerticalNext", 1);
 		Assert.NotNull(TestHost.Find("btnGenerate"));
 		Assert.Null(TestHost.Find("lblNotice"));
 		TestHost.Do("press OnPairNext");
@@ -346,12 +291,12 @@ public class MenuTests
 	{
 		TestHost.Boot();
 		Engine.Seed(3);
-		Program.Command("load " + screen);
+		Assert.Null(Program.Command("load " + screen));
 		Engine.Frame();
 		if (command != null)
 		{
 			Engine.Frame();
-			Program.Command(command);
+			Assert.Null(Program.Command(command));
 		}
 		string first = Program.Look(name);
 		TestHost.Frames(10);

@@ -4,17 +4,13 @@ using System.IO;
 using System.Linq;
 using UnityEngine;
 using Xunit;
+using static TestHost;
 
 public class ScoreTests
 {
 	static int StarsShown()
 	{
 		return new[] { "imgStar1", "imgStar2", "imgStar3" }.Count(s => TestHost.Find(s) != null);
-	}
-
-	static string SpriteOf(string name)
-	{
-		return TestHost.Find(name).GetComponent<tk2dSprite>().spriteName;
 	}
 
 	/// <summary>Touches two colours' endpoints first (two moves more than needed), then solves.</summary>
@@ -37,11 +33,11 @@ public class ScoreTests
 		TestHost.Do("press OnStageSelect 1");
 		Rails.SolveAll();
 		ScoreScreenController score = TestHost.Find("ScoreScreen").GetComponent<ScoreScreenController>();
-		Assert.Equal("3 / 3", score.txtMoves.committedText);
+		Assert.Equal("3 / 3", TestHost.TextOf("txtMoves"));
 		Assert.Equal("100 %", score.txtFill.committedText);
 		Assert.Equal(3, StarsShown());
 		Assert.Equal("reward-bell-1", SpriteOf("imgTrainPart"));
-		Assert.Equal(Localization.instance.Get("ScoreWhistle"), TestHost.TextOf("lblRewardName"));
+		Assert.Equal(Text("ScoreWhistle"), TestHost.TextOf("lblRewardName"));
 
 		TestHost.Do("press OnBtnReplay");
 		Assert.Equal("0/3", TestHost.TextOf("txtMove"));
@@ -60,9 +56,8 @@ public class ScoreTests
 
 		TestHost.Boot("CampaignSelector", save);
 		TestHost.Do("press OnLevelSelect 1");
-		Assert.Equal(Localization.instance.Get("StoryTrainParts").Replace("[xxx]", "2/20"), TestHost.TextOf("lblTrainParts"));
-		Assert.NotNull(TestHost.Find("stage2").transform.FindChild("star3"));
-		Assert.True(TestHost.Find("stage2").transform.FindChild("star3").gameObject.active);
+		Assert.Equal(Text("StoryTrainParts", "2/20"), TestHost.TextOf("lblTrainParts"));
+		Assert.Equal(3, Stars("stage2"));
 	}
 
 	[Fact]

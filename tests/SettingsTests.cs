@@ -1,14 +1,13 @@
 // Settings and saving through the host's own screens: the toggles, the profile reset, and a second start on the same save.
 using UnityEngine;
 using Xunit;
+using static TestHost;
 
 public class SettingsTests
 {
 	static SaveGameController Save => TestHost.Manager<SaveGameController>();
 
 	static string Label(string button) => TestHost.Find(button).GetComponentInChildren<tk2dTextMesh>().committedText;
-
-	static string SpriteOf(string name) => TestHost.Find(name).GetComponent<tk2dSprite>().spriteName;
 
 	[Fact]
 	public void EachToggleChangesOnlyItsOwnSoundAndLabelAndIsSaved()
@@ -18,12 +17,12 @@ public class SettingsTests
 		TestHost.Do("press OnOptions");
 		TestHost.Do("press OnSoundPressed");
 		Assert.Equal(new[] { "button-soundoff", "button-musicon" }, new[] { SpriteOf("btnSound"), SpriteOf("btnMusic") });
-		Assert.Equal(new[] { Localization.instance.Get("SettingsSoundOff"), Localization.instance.Get("SettingsMusicOn") }, new[] { Label("btnSound"), Label("btnMusic") });
+		Assert.Equal(new[] { Text("SettingsSoundOff"), Text("SettingsMusicOn") }, new[] { Label("btnSound"), Label("btnMusic") });
 		Assert.Equal(new[] { 0f, 1f }, new[] { AudioController.GetCategoryVolume("SoundFX"), AudioController.GetCategoryVolume("Music") });
 		TestHost.Do("press OnSoundPressed");
 		TestHost.Do("press OnMusicPressed");
 		Assert.Equal(new[] { "button-soundon", "button-musicoff" }, new[] { SpriteOf("btnSound"), SpriteOf("btnMusic") });
-		Assert.Equal(new[] { Localization.instance.Get("SettingsSoundOn"), Localization.instance.Get("SettingsMusicOff") }, new[] { Label("btnSound"), Label("btnMusic") });
+		Assert.Equal(new[] { Text("SettingsSoundOn"), Text("SettingsMusicOff") }, new[] { Label("btnSound"), Label("btnMusic") });
 		Assert.Equal(new[] { 1f, 0f }, new[] { AudioController.GetCategoryVolume("SoundFX"), AudioController.GetCategoryVolume("Music") });
 		TestHost.Do("press OnMainMenu");
 		Assert.True(ES2.Load<bool>("sound"));
@@ -48,7 +47,7 @@ public class SettingsTests
 		TestHost.Do("press OnOptions");
 		TestHost.Do("press OnMusicPressed");
 		TestHost.Do("press OnResetProfile");
-		Assert.Equal(Localization.instance.Get("SettingsResetNotice").Replace("\\n", "\n"), TestHost.TextOf("txtNotification"));
+		Assert.Equal(Text("SettingsResetNotice"), TestHost.TextOf("txtNotification"));
 		TestHost.Do("press OnCancel");
 		Assert.Equal(3, Save.storyStarsCollected[0]);
 		TestHost.Do("press OnResetProfile");

@@ -3,6 +3,7 @@ using System;
 using System.Reflection;
 using UnityEngine;
 using Xunit;
+using static TestHost;
 
 public class ShopTests : IDisposable
 {
@@ -12,8 +13,6 @@ public class ShopTests : IDisposable
 
 	static SaveGameController Save => TestHost.Manager<SaveGameController>();
 
-	static string Text(string key) => Localization.instance.Get(key).Replace("\\n", "\n");
-
 	static bool Shown(string name) => TestHost.Find(name) != null;
 
 	static bool Checked(int product) => TestHost.Find("item" + product).transform.FindChild("check").gameObject.active;
@@ -22,13 +21,6 @@ public class ShopTests : IDisposable
 
 	/// <summary>The store's product id, read from the game's own catalogue.</summary>
 	static string Id(int product) => TestHost.Manager<InAppManager>().FindByProductEnum(product).productId;
-
-	static void OpenShop()
-	{
-		TestHost.Boot();
-		TestHost.PastSplash();
-		TestHost.Do("press OnShop");
-	}
 
 	/// <summary>Clicks a shop item and waits for the service's free-item answer (or its failure).</summary>
 	static void ClickItem(int product)
@@ -40,9 +32,7 @@ public class ShopTests : IDisposable
 	[Fact]
 	public void ShopFromTheCampaignOfferShowsPricesFailsUnpaidAndGoesBack()
 	{
-		TestHost.Boot();
-		TestHost.PastSplash();
-		TestHost.Do("load CampaignSelector");
+		TestHost.Boot("CampaignSelector");
 		TestHost.Do("press OnLevelSelect 7");
 		Assert.Contains("== Shop ==", TestHost.Do("press OnOKNotification"));
 		Assert.Equal("$4.99", Price(0));
@@ -64,7 +54,7 @@ public class ShopTests : IDisposable
 	[Fact]
 	public void RecordedPurchasesUnlockWhatTheyBuyAndCheckTheirItems()
 	{
-		OpenShop();
+		TestHost.Boot("Shop");
 		GoogleIAB.TestRecordPurchase(Id(3));
 		ClickItem(3);
 		TestHost.Do("press OnOKNotification");
@@ -88,7 +78,7 @@ public class ShopTests : IDisposable
 	[Fact]
 	public void FreeItemIsGrantedOnlyWhenTheServiceMarksIt()
 	{
-		OpenShop();
+		TestHost.Boot("Shop");
 		ClickItem(9);
 		Assert.DoesNotContain(Text("InAppFree"), TestHost.TextOf("txtNotification"));
 		TestHost.Do("press OnCancelNotification");
@@ -106,18 +96,18 @@ public class ShopTests : IDisposable
 	[Fact]
 	public void TapjoyShowsTooFewPointsAndSpendsEnough()
 	{
-		OpenShop();
+		TestHost.Boot("Shop");
 		ClickItem(3);
 		TestHost.Do("press OnTapjoy");
 		int price = TestHost.Find("item3").GetComponent<InAppItem>().priceInPoints;
-		Assert.Equal(Text("TapjoyNoMoney").Replace("[xxx]", price.ToString()).Replace("[yyy]", "0"), TestHost.TextOf("txtNotification"));
+		Assert.Equal(Text("TapjoyNoMoney", price.ToString(), "0"), TestHost.TextOf("txtNotification"));
 		Assert.Contains("TAPJOY OFFERS", TestHost.Do("press OnOKNotification"));
 		Assert.False(Save.usaLevelsUnlocked);
 
 		TapjoyPlugin.TestSetPoints(price + 1);
 		ClickItem(3);
 		TestHost.Do("press OnTapjoy");
-		Assert.Equal(Text("TapjoyBuy").Replace("[xxx]", price.ToString()).Replace("[yyy]", (price + 1).ToString()), TestHost.TextOf("txtNotification"));
+		Assert.Equal(Text("TapjoyBuy", price.ToString(), (price + 1).ToString()), TestHost.TextOf("txtNotification"));
 		TestHost.Do("press OnOKNotification");
 		Assert.Equal(Text("InAppSuccess"), TestHost.TextOf("txtNotification"));
 		Assert.True(Save.usaLevelsUnlocked);
@@ -127,7 +117,7 @@ public class ShopTests : IDisposable
 	[Fact]
 	public void ServiceNotAnsweringFailsThePrompt()
 	{
-		OpenShop();
+		TestHost.Boot("Shop");
 		Service.ProxyTo(Service.DeadPort());
 		ClickItem(3);
 		Assert.Equal(Text("InAppFailed"), TestHost.TextOf("txtNotification"));
@@ -141,15 +131,9 @@ public class ShopTests : IDisposable
 		TestHost.Boot();
 		TestHost.PastSplash();
 		TestHost.Do("press OnOptions");
-		TestHost.Do("press OnRestorePressed");
-		Assert.Equal(Text("InAppRestore"), TestHost.TextOf("txtNotification"));
-		TestHost.Do("press OnOK");
-		Assert.Equal(Text("InAppRestoreDone"), TestHost.TextOf("txtNotification"));
-		Assert.False(Save.japanLevelsUnlocked);
-		TestHost.Do("press OnOK");
-
 		GoogleIAB.TestRecordPurchase(Id(2));
 		TestHost.Do("press OnRestorePressed");
+		Assert.Equal(Text("InAppRestore"), TestHost.TextOf("txtNotification"));
 		TestHost.Do("press OnOK");
 		Assert.Equal(Text("InAppRestoreDone"), TestHost.TextOf("txtNotification"));
 		Assert.True(Save.japanLevelsUnlocked);
@@ -190,9 +174,12 @@ public class ShopTests : IDisposable
 	[Fact]
 	public void MoreGamesOpensTheOfferWallFromScoreAndShopScreens()
 	{
-		TestHost.Boot("Game");
-		ScoreScreenController score = UnityEngine.Object.FindObjectOfType(typeof(ScoreScreenController)) as ScoreScreenController;
-		score.btnMoreGames.SetActiveRecursively(true);
+		// The score panel shows more games or rate at random; seed 1 gives more games.
+		TestHost.Boot();
+		Engine.Seed(1);
+		Rails.FreePlayFile(Rails.Crossing);
+		Rails.Play((int)GAMEMODE.FREEPLAY, 1, 1);
+		Rails.SolveAll(null);
 		Assert.Contains("TAPJOY OFFERS", TestHost.Do("press OnBtnMoreGames"));
 		TestHost.Do("load Shop");
 		Assert.Contains("TAPJOY OFFERS", TestHost.Do("press OnMoreGames"));

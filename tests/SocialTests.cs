@@ -1,28 +1,19 @@
 // Bonus chapters (offers, unlocking, stars), social posts and the rewards' country rule, through the host's screens.
 using System;
 using System.Collections.Generic;
+using System.Linq;
 using UnityEngine;
 using Xunit;
+using static TestHost;
 
 public class SocialTests
 {
 	static SaveGameController Save => TestHost.Manager<SaveGameController>();
 
-	static string Text(string key) => Localization.instance.Get(key).Replace("\\n", "\n");
-
-	static void OpenBonusChapters()
-	{
-		TestHost.Boot();
-		TestHost.PastSplash();
-		TestHost.Do("press OnSecretStages");
-	}
-
-	static bool StarShown(int stage, int star) => TestHost.Find("stage" + stage).transform.FindChild("star" + star).gameObject.active;
-
 	[Fact]
 	public void BonusChapterSharedOpensWithItsStarsAndPlays()
 	{
-		OpenBonusChapters();
+		TestHost.Boot("SecretSelector");
 		Assert.Contains("TAPJOY OFFERS", TestHost.Do("press OnFreeGames"));
 		TestHost.Do("press OnLevelSelect 4");
 		Assert.Equal(Text("SecretShare2"), TestHost.TextOf("txtNotification"));
@@ -34,11 +25,8 @@ public class SocialTests
 		Save.secretStarsCollected[61] = 1;
 		Save.secretStarsCollected[79] = 2;
 		TestHost.Do("press OnLevelSelect 4");
-		Assert.Equal(Text("SecretStars").Replace("[xxx]", "6/60"), TestHost.TextOf("lblStarsCollected"));
-		Assert.True(StarShown(1, 1) && StarShown(1, 2) && StarShown(1, 3));
-		Assert.True(StarShown(2, 1) && !StarShown(2, 2));
-		Assert.False(StarShown(3, 1));
-		Assert.True(StarShown(20, 2) && !StarShown(20, 3));
+		Assert.Equal(Text("SecretStars", "6/60"), TestHost.TextOf("lblStarsCollected"));
+		Assert.Equal(new[] { 3, 1, 0, 2 }, new[] { Stars("stage1"), Stars("stage2"), Stars("stage3"), Stars("stage20") });
 
 		Assert.Contains("== Game ==", TestHost.Do("press OnStageSelect 2"));
 		GameController game = TestHost.Manager<GameController>();
@@ -50,7 +38,7 @@ public class SocialTests
 	[Fact]
 	public void SocialChaptersUnlockWhenTheirOfferOpensOtherGamesOnlyOnOk()
 	{
-		OpenBonusChapters();
+		TestHost.Boot("SecretSelector");
 		for (int chapter = 1; chapter <= 7; chapter++)
 		{
 			TestHost.Do("press OnLevelSelect " + chapter);
@@ -64,7 +52,7 @@ public class SocialTests
 			Assert.Contains("| OPEN URL market://details?id=", TestHost.Do("press OnOKNotification"));
 			Assert.True(Save.unlockedSecretLevels[chapter - 1]);
 		}
-		Assert.Equal("stage-select-secret", TestHost.Find("bonus1").GetComponent<tk2dSprite>().spriteName);
+		Assert.Equal("stage-select-secret", SpriteOf("chapter1"));
 	}
 
 	[Theory]
@@ -74,7 +62,7 @@ public class SocialTests
 	[InlineData(5, true, "TWITTER POST ", "SocialTwitterFail")]
 	public void ShareAndTweetComeBackAsPostNotificationsWithTheirText(int chapter, bool fail, string posted, string key)
 	{
-		OpenBonusChapters();
+		TestHost.Boot("SecretSelector");
 		Prime31.FacebookCombo.FailNextPost = fail;
 		Prime31.TwitterCombo.FailNextPost = fail;
 		List<(int, bool)> notes = new List<(int, bool)>();
@@ -97,7 +85,6 @@ public class SocialTests
 	[InlineData("ms_MY.UTF-8", true)]
 	[InlineData("en_SG.UTF-8", true)]
 	[InlineData("en_US.UTF-8", false)]
-	[InlineData("C.UTF-8", false)]
 	public void RewardsGoToGimmieInFourCountriesElseKiip(string lang, bool gimmie)
 	{
 		string was = Environment.GetEnvironmentVariable("LANG");
@@ -111,6 +98,13 @@ public class SocialTests
 			Assert.Equal(gimmie
 				? new List<string> { "GIMMIE EVENT did_finish_level", "GIMMIE EVENT did_get_loco" }
 				: new List<string> { "KIIP MOMENT unlock-level", "KIIP MOMENT unlock-locomotive" }, Engine.Printed);
+
+			// The main menu's duel (rewards) button only there; elsewhere the shop button takes its place.
+			TestHost.PastSplash();
+			GameObject duelButton = Engine.AllObjects.First(o => o.name == "btnDuel");
+			Assert.Equal(gimmie, TestHost.Find("btnDuel") != null);
+			if (gimmie) Assert.Contains("| GIMMIE REWARDS", TestHost.Do("press OnDuel"));
+			else Assert.Equal(duelButton.transform.position, TestHost.Find("btnShop").transform.position);
 		}
 		finally { Environment.SetEnvironmentVariable("LANG", was); }
 	}

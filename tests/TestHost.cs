@@ -82,6 +82,23 @@ public static class TestHost
 		return Find(name).GetComponent<tk2dTextMesh>().committedText;
 	}
 
+	/// <summary>A language text as the scripts show it: placeholders filled, "\n" made a line break.</summary>
+	public static string Text(string key, string xxx = null, string yyy = null)
+	{
+		string text = Localization.instance.Get(key).Replace("\\n", "\n");
+		if (xxx != null) text = text.Replace("[xxx]", xxx);
+		return yyy == null ? text : text.Replace("[yyy]", yyy);
+	}
+
+	public static string SpriteOf(string name) => Find(name).GetComponent<tk2dSprite>().spriteName;
+
+	/// <summary>The stars shown on a picker's stage button.</summary>
+	public static int Stars(string stage)
+	{
+		Transform button = Find(stage).transform;
+		return new[] { "star1", "star2", "star3" }.Count(s => button.FindChild(s).gameObject.active);
+	}
+
 	public static T Manager<T>() where T : MonoBehaviour
 	{
 		return SingletonMonoBehaviour<T>.Instance;

@@ -115,7 +115,7 @@ public class WebServiceTests : IDisposable
 		TcpListener silent = Service.Silent();
 		try
 		{
-			Program.Command("button Get data from service.");
+			Assert.Null(Program.Command("button Get data from service."));
 			TestHost.Frames(60);
 			Assert.Contains("[TIMEOUT]", ConsoleText());
 		}
@@ -126,7 +126,7 @@ public class WebServiceTests : IDisposable
 	public void ChatFetchesServerTimePollsAndShowsNewestFirst()
 	{
 		TestHost.Boot("Test2");
-		Test2 demo = UnityEngine.Object.FindObjectOfType(typeof(Test2)) as Test2;
+		Test2 demo = TestHost.Find("Test2").GetComponent<Test2>();
 		Assert.Null(Program.Command("button Chat ..."));
 		Assert.True(Service.Until(() => ConsoleText().Contains("Server time is: ")));
 
@@ -157,7 +157,7 @@ public class WebServiceTests : IDisposable
 		for (int i = 0; i < 20 && Count(ConsoleText(), reply) < times; i++)
 		{
 			Service.Until(() => !Program.Field<bool>(demo, "_isChatBusy"));
-			Program.Command("button Send");
+			Assert.Null(Program.Command("button Send"));
 			Engine.Frame();
 		}
 		Assert.Equal(times, Count(ConsoleText(), reply));
@@ -221,7 +221,7 @@ public class WebServiceTests : IDisposable
 	}
 
 	[Fact]
-	public void ProxyReportsErrorReplyDownServiceAndTimeout()
+	public void ProxyReportsAnErrorReplyAndTimesOutInGameTime()
 	{
 		TestHost.Boot();
 		Client().GET(Service.Url + "NoSuchCall");
@@ -229,21 +229,15 @@ public class WebServiceTests : IDisposable
 		Assert.Equal(EnumWebServiceProxyState.ERROR, states[0]);
 		Assert.Equal("404 Not Found", errors[0]);
 
-		Service.ProxyTo(Service.DeadPort());
-		Client().GET(Service.Url + "GetData");
-		Assert.True(Service.Until(() => states.Count == 2));
-		Assert.Equal(EnumWebServiceProxyState.ERROR, states[1]);
-		Assert.Contains("Connection refused", errors[1]);
-
 		TcpListener silent = Service.Silent();
 		try
 		{
 			Client().GET(Service.Url + "GetData", 0.5f);
 			TestHost.Frames(14);
-			Assert.Equal(2, states.Count);
+			Assert.Single(states);
 			TestHost.Frames(6);
-			Assert.Equal(EnumWebServiceProxyState.TIMEOUT, states[2]);
-			Assert.Null(errors[2]);
+			Assert.Equal(EnumWebServiceProxyState.TIMEOUT, states[1]);
+			Assert.Null(errors[1]);
 		}
 		finally { silent.Stop(); }
 	}

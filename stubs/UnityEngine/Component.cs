@@ -14,7 +14,6 @@ namespace UnityEngine
 		public Transform transform => go?.transform;
 		public Renderer renderer => GetComponent<Renderer>();
 		public Camera camera => GetComponent<Camera>();
-		public string tag { get => go?.tag; set { if (go != null) go.tag = value; } }
 		public override string name { get => go?.name; set { if (go != null) go.name = value; } }
 
 		public T GetComponent<T>() => go == null ? default : go.GetComponent<T>();
@@ -49,34 +48,28 @@ namespace UnityEngine
 		public Quaternion rotation { get => Quaternion.Euler(eulerAngles); set => eulerAngles = value.eulerAngles; }
 		static Vector3 Wrap(Vector3 v) => new Vector3(Mathf.Repeat(v.x, 360f), Mathf.Repeat(v.y, 360f), Mathf.Repeat(v.z, 360f));
 
-		public Transform parent { get => parent_; set => SetParent(value, true); }
-		public void SetParent(Transform p, bool worldPositionStays)
+		// Setting the parent keeps the world position and rotation.
+		public Transform parent
 		{
-			if (ReferenceEquals(p, parent_)) return;
-			for (var t = p; t != null; t = t.parent_) if (t == this) return;
-			Vector3 pos = position, euler = eulerAngles;
-			parent_?.children.Remove(this);
-			parent_ = p;
-			p?.children.Add(this);
-			if (worldPositionStays) { position = pos; eulerAngles = euler; }
-			if (go != null) Engine.RefreshTree(go);
+			get => parent_;
+			set
+			{
+				if (ReferenceEquals(value, parent_)) return;
+				for (var t = value; t != null; t = t.parent_) if (t == this) return;
+				Vector3 pos = position, euler = eulerAngles;
+				parent_?.children.Remove(this);
+				parent_ = value;
+				value?.children.Add(this);
+				position = pos; eulerAngles = euler;
+				if (go != null) Engine.RefreshTree(go);
+			}
 		}
 		internal void Attach(Transform p) { parent_ = p; p.children.Add(this); }
 
 		public Transform root { get { var t = this; while (t.parent_ != null) t = t.parent_; return t; } }
 
-		// Direct child by name; "a/b" walks down.
-		public Transform Find(string name)
-		{
-			Transform t = this;
-			foreach (var part in name.Split('/'))
-			{
-				t = t.children.FirstOrDefault(c => !c.destroyed && c.name == part);
-				if (t == null) return null;
-			}
-			return t;
-		}
-		public Transform FindChild(string name) => Find(name);
+		// Direct child by name.
+		public Transform FindChild(string name) => children.FirstOrDefault(c => !c.destroyed && c.name == name);
 
 		public IEnumerator GetEnumerator() => children.ToArray().GetEnumerator();
 
@@ -107,7 +100,7 @@ namespace UnityEngine
 			var m = Engine.PickMethod(GetType(), methodName, value != null);
 			if (m == null)
 			{
-				Debug.LogError("Coroutine '" + methodName + "' couldn't be started!");
+				Debug.LogError("StartCoroutine: " + GetType().Name + " has no method " + methodName);
 				return null;
 			}
 			var e = Engine.Call(this, m, value, value != null) as IEnumerator;
@@ -159,15 +152,8 @@ namespace UnityEngine
 		public float orthographicSize = Screen.height / 2f;
 		public Rect rect = new Rect(0, 0, 1, 1);
 
-		public static Camera main
-		{
-			get
-			{
-				var all = allCameras;
-				return all.FirstOrDefault(c => c.tag == "MainCamera") ?? all.FirstOrDefault();
-			}
-		}
-		public static Camera[] allCameras => Engine.behaviours.OfType<Camera>().Where(c => !c.destroyed && c.enabled && c.go.activeInHierarchy).ToArray();
+		// The first enabled camera on an active object.
+		public static Camera main => Engine.behaviours.OfType<Camera>().FirstOrDefault(c => !c.destroyed && c.enabled && c.go.activeInHierarchy);
 
 		float Scale => rect.height * Screen.height / (2f * (orthographicSize == 0 ? 1f : orthographicSize));
 

@@ -47,7 +47,7 @@ namespace UnityEngine
 		public static void PressKey(KeyCode key) => Input.pendingKeys.Add(key);
 		public static void ClickGuiButton(string label) => GUI.clicks.Add(label);
 		public static void TypeGuiText(int index, string text) => GUI.typed[index] = text;
-		public static void Seed(int seed) => Random.seed = seed;
+		public static void Seed(int seed) => Random.rng = new System.Random(seed);
 
 		// ---- frames ----
 
@@ -105,7 +105,7 @@ namespace UnityEngine
 			ProcessDestroys();
 			Building = true;
 			try { Scenes[level](); }
-			catch (Exception e) { LogException(e); }
+			catch (Exception e) { Debug.LogException(e); }
 			Application.loadedLevelName = level;
 			Time.levelLoadTime = Time.time;
 			AwakeBuilt();
@@ -181,14 +181,14 @@ namespace UnityEngine
 			if (type == typeof(Transform)) return go.transform;
 			if (!typeof(Component).IsAssignableFrom(type) || type.IsAbstract)
 			{
-				Debug.LogError("AddComponent: '" + type + "' is not a component type");
+				Debug.LogError("AddComponent: " + type + " cannot be added to an object");
 				return null;
 			}
 			foreach (RequireComponent rc in type.GetCustomAttributes(typeof(RequireComponent), true))
-				if (go.GetComponent(rc.m_Type0) == null) AddComponent(go, rc.m_Type0);
+				if (go.GetComponent(rc.type) == null) AddComponent(go, rc.type);
 			Component c;
 			try { c = (Component)Activator.CreateInstance(type, true); }
-			catch (TargetInvocationException e) { LogException(e.InnerException ?? e); return null; }
+			catch (TargetInvocationException e) { Debug.LogException(e.InnerException ?? e); return null; }
 			c.go = go;
 			go.components.Add(c);
 			SerializedDefaults(c);
@@ -235,7 +235,7 @@ namespace UnityEngine
 
 		internal static Object Clone(Object original, Vector3? position, Quaternion? rotation)
 		{
-			if (original == null) { Debug.LogError("The Object you want to instantiate is null."); return null; }
+			if (original == null) { Debug.LogError("Instantiate: nothing to copy"); return null; }
 			GameObject src = original as GameObject ?? (original as Component)?.gameObject;
 			if (src == null) return original.ShallowCopy();
 			var map = new Dictionary<Object, Object>(ReferenceEqualityComparer.Instance);
@@ -306,7 +306,7 @@ namespace UnityEngine
 		internal static void Destroy(Object obj)
 		{
 			if (obj == null) return;
-			if (obj is Transform) { Debug.LogError("Destroying the transform component is not allowed; destroy its GameObject instead."); return; }
+			if (obj is Transform) { Debug.LogError("Destroy: a transform is removed only with its object"); return; }
 			if (obj is GameObject g) { if (g.pendingDestroy) return; g.pendingDestroy = true; }
 			if (!pendingDestroy.Contains(obj)) pendingDestroy.Add(obj);
 		}
@@ -416,12 +416,10 @@ namespace UnityEngine
 			var ps = m.GetParameters();
 			object[] args = ps.Length == 0 ? null : new[] { hasArg ? Convert(arg, ps[0].ParameterType) : (ps[0].HasDefaultValue ? ps[0].DefaultValue : Convert(null, ps[0].ParameterType)) };
 			try { return m.Invoke(target, args); }
-			catch (TargetInvocationException e) { LogException(e.InnerException ?? e); }
-			catch (Exception e) { LogException(e); }
+			catch (TargetInvocationException e) { Debug.LogException(e.InnerException ?? e); }
+			catch (Exception e) { Debug.LogException(e); }
 			return null;
 		}
-
-		internal static void LogException(Exception e) => Debug.LogException(e);
 
 		static void Message(Behaviour b, string name)
 		{
@@ -447,7 +445,7 @@ namespace UnityEngine
 				}
 			}
 			if (!received && options == SendMessageOptions.RequireReceiver)
-				Debug.LogError("SendMessage " + method + " has no receiver! (" + go.name + ")");
+				Debug.LogError("SendMessage: nothing on " + go.name + " answers " + method);
 		}
 
 		// ---- coroutines ----
@@ -457,7 +455,7 @@ namespace UnityEngine
 			if (routine == null) return null;
 			if (owner.go == null || owner.destroyed || !owner.go.activeIgnoringSuspension)
 			{
-				Debug.LogError("Coroutine couldn't be started because the game object '" + owner.name + "' is inactive!");
+				Debug.LogError("StartCoroutine: " + owner.name + " is not active");
 				return null;
 			}
 			var c = new Coroutine { owner = owner, methodName = name };
@@ -492,7 +490,7 @@ namespace UnityEngine
 				var top = c.stack.Peek();
 				bool more;
 				try { more = top.MoveNext(); }
-				catch (Exception e) { LogException(e); c.done = true; return; }
+				catch (Exception e) { Debug.LogException(e); c.done = true; return; }
 				if (c.done) return;
 				if (!more)
 				{
@@ -525,7 +523,7 @@ namespace UnityEngine
 		{
 			if (PickMethod(owner.GetType(), method, false) == null)
 			{
-				Debug.LogError("Trying to Invoke method: " + owner.GetType().Name + "." + method + " couldn't be called.");
+				Debug.LogError("Invoke: " + owner.GetType().Name + " has no method " + method);
 				return;
 			}
 			invokes.Add(new InvokeEntry { owner = owner, method = method, due = Time.time + delay });

@@ -8,7 +8,6 @@ namespace UnityEngine
 	public class RectOffset
 	{
 		public int top;
-		public RectOffset() { }
 	}
 
 	public class GUIStyle
@@ -17,7 +16,6 @@ namespace UnityEngine
 		public FontStyle fontStyle;
 		public int fontSize;
 		public RectOffset padding = new RectOffset();
-		public GUIStyle() { }
 	}
 
 	public sealed class GUILayoutOption { }
@@ -39,8 +37,7 @@ namespace UnityEngine
 		internal static bool DoButton(string label)
 		{
 			Draw("Button", label);
-			if (!clicks.Remove(label)) return false;
-			return true;
+			return clicks.Remove(label);
 		}
 
 		internal static string DoTextField(string text, int maxLength)

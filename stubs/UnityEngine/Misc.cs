@@ -51,7 +51,7 @@ namespace UnityEngine
 		{
 			if (name == null || !Engine.Scenes.ContainsKey(name))
 			{
-				Debug.LogError("Level '" + name + "' couldn't be loaded because it has not been added to the build settings.");
+				Debug.LogError("LoadLevel: no screen named '" + name + "'");
 				return;
 			}
 			Engine.pendingLevel = name;
@@ -130,18 +130,13 @@ namespace UnityEngine
 
 	public static class Resources
 	{
-		// Only text assets exist here: <Engine.ResourcesFolder>/<path>.txt (or .bytes).
+		// Only text assets exist here: <Engine.ResourcesFolder>/<path>.txt.
 		public static Object Load(string path, Type type)
 		{
 			if (type != null && !type.IsAssignableFrom(typeof(TextAsset))) return null;
-			foreach (string ext in new[] { ".txt", ".bytes", ".json" })
-			{
-				string file = Path.Combine(Engine.ResourcesFolder, path + ext);
-				if (!File.Exists(file)) continue;
-				string text = File.ReadAllText(file);
-				return new TextAsset { name = Path.GetFileName(path), text = text };
-			}
-			return null;
+			string file = Path.Combine(Engine.ResourcesFolder, path + ".txt");
+			if (!File.Exists(file)) return null;
+			return new TextAsset { name = Path.GetFileName(path), text = File.ReadAllText(file) };
 		}
 	}
 
@@ -157,8 +152,8 @@ namespace UnityEngine
 	[AttributeUsage(AttributeTargets.Class, AllowMultiple = true, Inherited = true)]
 	public sealed class RequireComponent : Attribute
 	{
-		public Type m_Type0;
-		public RequireComponent(Type requiredComponent) { m_Type0 = requiredComponent; }
+		public Type type;
+		public RequireComponent(Type requiredComponent) { type = requiredComponent; }
 	}
 
 	public enum SendMessageOptions { RequireReceiver, DontRequireReceiver }

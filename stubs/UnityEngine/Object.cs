@@ -74,16 +74,18 @@ namespace UnityEngine
 		}
 
 		// `active` is the object's own flag; an inactive parent hides its children.
-		public bool active { get => activeSelf_; set => SetActive(value); }
+		public bool active
+		{
+			get => activeSelf_;
+			set
+			{
+				if (activeSelf_ == value) return;
+				activeSelf_ = value;
+				Engine.RefreshTree(this);
+			}
+		}
 		public bool activeInHierarchy => !destroyed && activeSelf_ && !suspended && (transform_.parent == null || transform_.parent.gameObject.activeInHierarchy);
 		internal bool activeIgnoringSuspension => !destroyed && activeSelf_ && (transform_.parent == null || transform_.parent.gameObject.activeIgnoringSuspension);
-
-		public void SetActive(bool value)
-		{
-			if (activeSelf_ == value) return;
-			activeSelf_ = value;
-			Engine.RefreshTree(this);
-		}
 
 		public void SetActiveRecursively(bool state)
 		{
@@ -120,8 +122,6 @@ namespace UnityEngine
 		public void SendMessage(string methodName, object value, SendMessageOptions options) => Engine.SendMessage(this, methodName, value, true, options, false);
 		public void BroadcastMessage(string methodName, SendMessageOptions options) => Engine.SendMessage(this, methodName, null, false, options, true);
 
-		public static GameObject FindGameObjectWithTag(string tag) => FindGameObjectsWithTag(tag).FirstOrDefault();
-		public static GameObject[] FindGameObjectsWithTag(string tag) =>
-			Engine.objects.Where(g => g.activeInHierarchy && g.tag == tag).ToArray();
+		public static GameObject FindGameObjectWithTag(string tag) => Engine.objects.FirstOrDefault(g => g.activeInHierarchy && g.tag == tag);
 	}
 }

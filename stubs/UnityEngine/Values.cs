@@ -100,8 +100,6 @@ namespace UnityEngine
 	public static class Random
 	{
 		internal static System.Random rng = new System.Random();
-		static int seedValue;
-		public static int seed { get => seedValue; set { seedValue = value; rng = new System.Random(value); } }
 		public static float value => (float)rng.NextDouble();
 		public static int Range(int min, int max) => min >= max ? min : rng.Next(min, max);
 		public static float Range(float min, float max) => min + (float)rng.NextDouble() * (max - min);

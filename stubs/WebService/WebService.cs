@@ -25,9 +25,9 @@ public static class WebService
 
 	public static int Main(string[] args)
 	{
-		string text = args.Length > 0 ? args[0] : Environment.GetEnvironmentVariable("WEBSERVICE_PORT");
 		int port = 8000;
-		if (!string.IsNullOrEmpty(text) && !int.TryParse(text, out port)) {
+		if (args.Length > 0 && !int.TryParse(args[0], out port))
+		{
 			Console.Error.WriteLine("usage: WebService [port]");
 			return 2;
 		}
@@ -40,7 +40,8 @@ public static class WebService
 	// Starts listening on 127.0.0.1 (port 0 picks a free one) and returns the port.
 	public static int Start(int port)
 	{
-		lock (gate) {
+		lock (gate)
+		{
 			if (listener != null) throw new InvalidOperationException("already running");
 			listener = new TcpListener(IPAddress.Loopback, port);
 			listener.Start();
@@ -53,7 +54,8 @@ public static class WebService
 	// Stops listening and forgets everything, free items included.
 	public static void Stop()
 	{
-		lock (gate) {
+		lock (gate)
+		{
 			listener?.Stop();
 			listener = null;
 			FreeItems.Clear(); Scores.Clear(); Prices.Clear(); chat.Clear();
@@ -63,8 +65,10 @@ public static class WebService
 
 	static void AcceptLoop(TcpListener l)
 	{
-		try {
-			while (true) {
+		try
+		{
+			while (true)
+			{
 				var client = l.AcceptTcpClient();
 				ThreadPool.QueueUserWorkItem(_ => Serve(client));
 			}
@@ -76,8 +80,10 @@ public static class WebService
 	static void Serve(TcpClient client)
 	{
 		using (client)
-		using (var stream = client.GetStream()) {
-			try {
+		using (var stream = client.GetStream())
+		{
+			try
+			{
 				client.ReceiveTimeout = 5000;
 				var head = new StringBuilder();
 				int b;
@@ -87,23 +93,22 @@ public static class WebService
 				string[] parts = lines[0].Split(' ');
 				if (parts.Length != 3) { Reply(stream, 400, null, "", null); return; }
 				var headers = new Dictionary<string, string>(StringComparer.OrdinalIgnoreCase);
-				foreach (string line in lines.Skip(1)) {
+				foreach (string line in lines.Skip(1))
+				{
 					int colon = line.IndexOf(':');
 					if (colon > 0) headers[line.Substring(0, colon).Trim()] = line.Substring(colon + 1).Trim();
 				}
-				if (headers.TryGetValue("Expect", out string expect) && expect.Equals("100-continue", StringComparison.OrdinalIgnoreCase)) {
-					byte[] cont = Encoding.ASCII.GetBytes("HTTP/1.1 100 Continue\r\n\r\n");
-					stream.Write(cont, 0, cont.Length);
-				}
 				headers.TryGetValue("Content-Length", out string lengthText);
 				byte[] body = new byte[lengthText == null ? 0 : int.Parse(lengthText)];
-				for (int got = 0, n; got < body.Length; got += n) {
+				for (int got = 0, n; got < body.Length; got += n)
+				{
 					n = stream.Read(body, got, body.Length - got);
 					if (n <= 0) throw new System.IO.IOException("body cut short");
 				}
 				Handle(stream, parts[0], parts[1], headers, Encoding.UTF8.GetString(body));
 			}
-			catch (Exception ex) {
+			catch (Exception ex)
+			{
 				Console.WriteLine("  failed: " + ex.Message);
 			}
 		}
@@ -125,67 +130,72 @@ public static class WebService
 		if (want == null) { Reply(stream, 404, null, "", null); return; }
 		if (method != want) { Reply(stream, 405, null, "", null); return; }
 
-		lock (gate) {
-			switch (op) {
-			case "GetData":
-				Json(stream, LastData ?? "No data posted yet.");
-				return;
-			case "PostData":
-				LastData = body;
-				Reply(stream, 200, null, "", null);
-				return;
-			case "PostDataAndReturn":
-				LastData = body;
-				Json(stream, body);
-				return;
-			case "Login":
-				headers.TryGetValue("X-AUTH-USER", out string user);
-				if (string.IsNullOrEmpty(user)) Reply(stream, 401, null, "", "No user given.");
-				else Reply(stream, 200, null, "", "Hello, " + user + ". You are logged in.");
-				return;
-			case "PostScore": {
-				JsonElement score = default, initials = default;
-				int value = 0;
-				bool ok = TryObject(body, out JsonElement o) && o.TryGetProperty("initials", out initials) && initials.ValueKind == JsonValueKind.String
-					&& o.TryGetProperty("score", out score)
-					&& (score.ValueKind == JsonValueKind.Number ? score.TryGetInt32(out value) : score.ValueKind == JsonValueKind.String && int.TryParse(score.GetString(), out value));
-				if (!ok) { Reply(stream, 400, null, "", null); return; }
-				Scores.Add((initials.GetString(), value));
-				Reply(stream, 200, null, "", null);
-				return;
-			}
-			case "Get10Scores":
-				// The last ten, oldest first: Test2 prepends each line to its console, so the newest ends on top.
-				Json(stream, new { Score = Scores.Skip(Math.Max(0, Scores.Count - 10)).Select(s => new { Initials = s.Initials, Score1 = s.Score }) });
-				return;
-			case "GetServerTime":
-				Json(stream, Stamp(Now()));
-				return;
-			case "GetChatMessages":
-				Json(stream, ChatSince(ParseClientTime(body.Trim())));
-				return;
-			case "PostChatMessage": {
-				if (!TryObject(body, out JsonElement o) || !o.TryGetProperty("nick", out JsonElement nick) || !o.TryGetProperty("message", out JsonElement msg)
-					|| string.IsNullOrEmpty(nick.GetString()) || string.IsNullOrEmpty(msg.GetString())) {
-					Reply(stream, 400, null, "", null);
+		lock (gate)
+		{
+			switch (op)
+			{
+				case "GetData":
+					Json(stream, LastData ?? "No data posted yet.");
+					return;
+				case "PostData":
+					LastData = body;
+					Reply(stream, 200, null, "", null);
+					return;
+				case "PostDataAndReturn":
+					LastData = body;
+					Json(stream, body);
+					return;
+				case "Login":
+					headers.TryGetValue("X-AUTH-USER", out string user);
+					if (string.IsNullOrEmpty(user)) Reply(stream, 401, null, "", "No user given.");
+					else Reply(stream, 200, null, "", "Hello, " + user + ". You are logged in.");
+					return;
+				case "PostScore":
+				{
+					JsonElement score = default, initials = default;
+					int value = 0;
+					bool ok = TryObject(body, out JsonElement o) && o.TryGetProperty("initials", out initials) && initials.ValueKind == JsonValueKind.String
+						&& o.TryGetProperty("score", out score) && score.ValueKind == JsonValueKind.Number && score.TryGetInt32(out value);
+					if (!ok) { Reply(stream, 400, null, "", null); return; }
+					Scores.Add((initials.GetString(), value));
+					Reply(stream, 200, null, "", null);
 					return;
 				}
-				DateTime since = o.TryGetProperty("lastcheck", out JsonElement last) ? ParseClientTime(last.GetString()) : DateTime.MinValue;
-				clock = Now() > clock ? Now() : clock.AddMilliseconds(1);
-				chat.Add((clock, nick.GetString(), msg.GetString()));
-				Json(stream, ChatSince(since));
-				return;
-			}
-			case "SuggestPrice":
-				Prices.Add(body);
-				Json(stream, "Thank you for suggesting " + body + ".");
-				return;
-			case "IsItemFree": {
-				string n = query.Split('&').Where(p => p.StartsWith("productEnum=")).Select(p => p.Substring(12)).FirstOrDefault();
-				if (!int.TryParse(n, out int item)) { Reply(stream, 400, null, "", null); return; }
-				Reply(stream, 200, "application/json; charset=utf-8", "{\"productEnum\":" + item + ",\"isFree\":" + (FreeItems.Contains(item) ? "true" : "false") + "}", null);
-				return;
-			}
+				case "Get10Scores":
+					// The last ten, oldest first: Test2 prepends each line to its console, so the newest ends on top.
+					Json(stream, new { Score = Scores.Skip(Math.Max(0, Scores.Count - 10)).Select(s => new { Initials = s.Initials, Score1 = s.Score }) });
+					return;
+				case "GetServerTime":
+					Json(stream, Stamp(Now()));
+					return;
+				case "GetChatMessages":
+					Json(stream, ChatSince(ParseClientTime(body.Trim())));
+					return;
+				case "PostChatMessage":
+				{
+					if (!TryObject(body, out JsonElement o) || !o.TryGetProperty("nick", out JsonElement nick) || !o.TryGetProperty("message", out JsonElement msg)
+						|| string.IsNullOrEmpty(nick.GetString()) || string.IsNullOrEmpty(msg.GetString()))
+					{
+						Reply(stream, 400, null, "", null);
+						return;
+					}
+					DateTime since = o.TryGetProperty("lastcheck", out JsonElement last) ? ParseClientTime(last.GetString()) : DateTime.MinValue;
+					clock = Now() > clock ? Now() : clock.AddMilliseconds(1);
+					chat.Add((clock, nick.GetString(), msg.GetString()));
+					Json(stream, ChatSince(since));
+					return;
+				}
+				case "SuggestPrice":
+					Prices.Add(body);
+					Json(stream, "Thank you for suggesting " + body + ".");
+					return;
+				case "IsItemFree":
+				{
+					string n = query.Split('&').Where(p => p.StartsWith("productEnum=")).Select(p => p.Substring(12)).FirstOrDefault();
+					if (!int.TryParse(n, out int item)) { Reply(stream, 400, null, "", null); return; }
+					Json(stream, new { productEnum = item, isFree = FreeItems.Contains(item) });
+					return;
+				}
 			}
 		}
 	}
@@ -215,7 +225,8 @@ public static class WebService
 		Match m = Regex.Match(text ?? "", @"^(\d+)\D+(\d+)\D+(\d+)\D+(\d+)\D+(\d+)\D+(\d+)\D+(\d+)");
 		if (!m.Success) return DateTime.MinValue;
 		int[] v = Enumerable.Range(1, 7).Select(i => int.Parse(m.Groups[i].Value)).ToArray();
-		try {
+		try
+		{
 			DateTime am = new DateTime(v[2], v[0], v[1], v[3] % 12, v[4], v[5], v[6]);
 			DateTime pm = am.AddHours(12);
 			return pm <= (clock > Now() ? clock : Now()) ? pm : am;
