@@ -133,7 +133,7 @@ public class MapGenerator : MonoBehaviour {
 	private List<int> DistributeMovement() {
 		List<int> movementLimits = new List<int>(pipePairs);
 		int totalGrids = horizontalSize * verticalSize;
-		int movementSum = 0;
+		int movementSum = 0, failedDraws = 0;
 		
 		if (totalGrids < movementLimits.Count * 3) {
 			Debug.LogError("Grid size must be larger to be partitioned");
@@ -152,8 +152,16 @@ public class MapGenerator : MonoBehaviour {
 				movementLimits.Contains(randomNum-2) ||
 				movementLimits.Contains(randomNum-3)) {
 				--i;
+				// Many failed draws in a row mean the cuts so far may leave no room for the next
+				// one, so the cut list starts again.
+				if (++failedDraws > totalGrids) {
+					movementLimits.Clear();
+					failedDraws = 0;
+					i = -1;
+				}
 			} else {
 				movementLimits.Add(randomNum);
+				failedDraws = 0;
 			}
 		}
 		movementLimits.Sort();

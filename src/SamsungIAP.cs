@@ -196,7 +196,8 @@ public class SamsungIAP : InAppPurchase
 	void OnRestoreFinished (List<IAPSamsungItem> purchasedItemList)
 	{
 		// Each owned item is reported through the same IAPSuccess path as a new purchase, so that
-		// handler must accept repeats. An empty list reports nothing and raises no failure.
+		// handler must accept repeats. The end of the restore is raised after the loop, also for
+		// an empty list.
 		foreach(IAPSamsungItem item in purchasedItemList)
 		{	
 			IAPProduct purchasedItem = FindByProductId(item.ProductID);
@@ -209,6 +210,7 @@ public class SamsungIAP : InAppPurchase
 				Debug.LogError("IAP MESSAGE: Error in returning " + item.ProductID + " successful restore");	
 			}
 		}
+		InAppManager.IAPRestoreSuccess();
 	}
 	
 	void OnRestoreFailed(string error){

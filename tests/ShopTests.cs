@@ -139,14 +139,33 @@ public class ShopTests : IDisposable
 		Assert.True(Save.japanLevelsUnlocked);
 	}
 
-	[Fact]
-	public void SamsungStoreQueriesFailsUnpaidAndRestores()
+	/// <summary>Puts the Samsung store in Google Play's place on the kept managers.</summary>
+	static InAppManager UseSamsung()
 	{
-		TestHost.Boot();
 		InAppManager manager = TestHost.Manager<InAppManager>();
 		UnityEngine.Object.Destroy(manager.GetComponent<GooglePlayIAP>());
 		SamsungIAP samsung = manager.gameObject.AddComponent<SamsungIAP>();
 		typeof(InAppManager).GetField("currentIAP", BindingFlags.Instance | BindingFlags.NonPublic).SetValue(manager, samsung);
+		return manager;
+	}
+
+	[Fact]
+	public void SamsungRestoreFromSettingsWithNothingOwnedShowsItsEnd()
+	{
+		TestHost.Boot();
+		UseSamsung();
+		TestHost.PastSplash();
+		TestHost.Do("press OnOptions");
+		TestHost.Do("press OnRestorePressed");
+		TestHost.Do("press OnOK");
+		Assert.Equal(Text("InAppRestoreDone"), TestHost.TextOf("txtNotification"));
+	}
+
+	[Fact]
+	public void SamsungStoreQueriesFailsUnpaidAndRestores()
+	{
+		TestHost.Boot();
+		InAppManager manager = UseSamsung();
 		TestHost.PastSplash();
 		TestHost.Do("press OnShop");
 		Assert.True(manager.GetQueryStatus());
