@@ -30,7 +30,10 @@ public static class Screens
 	{
 		GameObject managers = new GameObject("Managers");
 		managers.tag = "RewardManager";
-		managers.AddComponent<Localization>();
+		// As the scene gives it: the language file and one placeholder font, in the same order.
+		Localization localization = managers.AddComponent<Localization>();
+		localization.languages = new[] { (TextAsset)Resources.Load(localization.startingLanguage, typeof(TextAsset)) };
+		localization.fontSets = new[] { new tk2dFontData() };
 		managers.AddComponent<SaveGameController>();
 		managers.AddComponent<GameController>();
 		managers.AddComponent<InAppManager>();
@@ -127,7 +130,7 @@ public static class Screens
 	{
 		tk2dSprite b = Sprite("stage" + number, parent, x, y, "stage-button");
 		Tap(b.gameObject, target, "OnStageSelect", number.ToString());
-		Text("TextMesh", b.gameObject, null, 0, 0);
+		Text("TextMesh", b.gameObject, null, 0, 0).text = number.ToString();
 		for (int s = 1; s <= 3; s++) Sprite("star" + s, b.gameObject, s * 10 - 20, -20, "star");
 		return b;
 	}
@@ -147,16 +150,16 @@ public static class Screens
 	/// <summary>
 	/// A chapter picker: levelSelect holds the chapter strip (a 768-wide page a chapter, each button
 	/// sending OnLevelSelect with its number) and, below the screen, the stage panel that it slides
-	/// up 1024 to show; returns the panel.
+	/// up 1024 to show; returns the panel. Chapter N sits in page N, or in the page that slots gives it.
 	/// </summary>
-	static GameObject ChapterPicker(GameObject root, GameObject levelSelect, GameObject levelButtons, tk2dSprite[] chapters, string sprite, tk2dSprite[] stages)
+	static GameObject ChapterPicker(GameObject root, GameObject levelSelect, GameObject levelButtons, tk2dSprite[] chapters, string sprite, tk2dSprite[] stages, int[] slots = null)
 	{
 		levelSelect.transform.localPosition = Vector3.zero;
 		levelButtons.transform.parent = levelSelect.transform;
 		levelButtons.transform.localPosition = Vector3.zero;
 		for (int i = 0; i < chapters.Length; i++)
 		{
-			chapters[i] = Sprite("chapter" + (i + 1), levelButtons, i * 768f + MidX, 600, sprite + (i + 1));
+			chapters[i] = Sprite("chapter" + (i + 1), levelButtons, ((slots == null ? i + 1 : slots[i]) - 1) * 768f + MidX, 600, sprite + (i + 1));
 			Tap(chapters[i].gameObject, root, "OnLevelSelect", (i + 1).ToString());
 		}
 		Button("OnPrevLevel", levelSelect, root, null, 60, 600);
@@ -303,7 +306,8 @@ public static class Screens
 		GameObject root = c.gameObject;
 		c.btnLevels = new tk2dSprite[7];
 		c.btnStages = new tk2dSprite[20];
-		GameObject stages = ChapterPicker(root, c.objLevelSelect, c.objLevelButtons, c.btnLevels, "secret-", c.btnStages);
+		// The carousel's pages as SecretSelector's MapLevelToChapterPosition gives them: chapter 6 second.
+		GameObject stages = ChapterPicker(root, c.objLevelSelect, c.objLevelButtons, c.btnLevels, "secret-", c.btnStages, new[] { 1, 3, 4, 5, 6, 2, 7 });
 		// The children RefreshChapterIcons shows on an open chapter.
 		for (int i = 0; i < 7; i++) Sprite("title" + (i + 1), c.btnLevels[i].gameObject, 0, -120, "secret-title-" + (i + 1));
 		Button("OnFreeGames", c.objLevelSelect, root, null, 708, 60);
@@ -355,11 +359,12 @@ public static class Screens
 		Text("TextMesh", hud.btnMusic.gameObject, null, 0, 0);
 		Tap(hud.btnSound.gameObject, root, "OnSoundPressed");
 		Tap(hud.btnMusic.gameObject, root, "OnMusicPressed");
-		Button("OnResumePressed", hud.menuPause, root);
-		Button("OnMainMenuPressed", hud.menuPause, root);
-		Button("OnOpenInstruction", hud.menuPause, root);
-		Button("OnCloseInstruction", hud.grpHowToPlay, root);
-		Text("lblHowToPlay", hud.grpHowToPlay, "HowToPlay", MidX, MidY, true);
+		// The pause menu and the instructions sit at the middle of the screen; their children are placed from there.
+		Button("OnResumePressed", hud.menuPause, root, null, 0, 200);
+		Button("OnMainMenuPressed", hud.menuPause, root, null, 0, 100);
+		Button("OnOpenInstruction", hud.menuPause, root, null, 0, -100);
+		Button("OnCloseInstruction", hud.grpHowToPlay, root, null, 0, -300);
+		Text("lblHowToPlay", hud.grpHowToPlay, "HowToPlay", 0, 100, true);
 		hud.grpHowToPlay.active = false;
 		hud.objSpark.AddComponent<tk2dAnimatedSprite>();
 		hud.spark.AddComponent<tk2dAnimatedSprite>();
@@ -375,7 +380,7 @@ public static class Screens
 		Tap(Sprite("btnMainMenu", panel, 160, 100, "button").gameObject, panel, "OnBtnMainMenu");
 		Tap(Sprite("btnShop", panel, 160, 200, "button").gameObject, panel, "OnShop");
 		Tap(score.btnMoreGames, panel, "OnBtnMoreGames");
-		Tap(Sprite("btnCloseLoco", score.grpNewLoco, 600, 200, "button").gameObject, panel, "OnCloseLoco");
+		Tap(Sprite("btnCloseLoco", score.grpNewLoco, 0, -200, "button").gameObject, panel, "OnCloseLoco");
 		Under(score.grpNewLoco, score.imgLocomotive, score.lblUnlockChapter.transform);
 		score.grpNewLoco.active = false;
 	}

@@ -96,6 +96,7 @@ public class ScoreTests
 		Assert.Equal("reward-flag-1", SpriteOf("imgTrainPart"));
 		Assert.Equal("loco-complete-1", SpriteOf("imgLocomotive"));
 		Assert.NotNull(TestHost.Find("lblUnlockChapter"));
+		Assert.Contains("btnCloseLoco: button", Program.Show());
 		TestHost.Do("press OnCloseLoco");
 		Assert.Null(TestHost.Find("imgLocomotive"));
 

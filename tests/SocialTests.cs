@@ -27,12 +27,19 @@ public class SocialTests
 		TestHost.Do("press OnLevelSelect 4");
 		Assert.Equal(Text("SecretStars", "6/60"), TestHost.TextOf("lblStarsCollected"));
 		Assert.Equal(new[] { 3, 1, 0, 2 }, new[] { Stars("stage1"), Stars("stage2"), Stars("stage3"), Stars("stage20") });
+		Assert.Equal("20", Find("stage20").transform.FindChild("TextMesh").GetComponent<tk2dTextMesh>().committedText);
 
 		Assert.Contains("== Game ==", TestHost.Do("press OnStageSelect 2"));
 		GameController game = TestHost.Manager<GameController>();
 		Assert.Equal((int)GAMEMODE.SECRET, game.gameMode);
 		Assert.Equal(4, game.level);
 		Assert.Equal(2, game.stage);
+
+		// Back from the stage, the carousel is on that chapter.
+		TestHost.Do("press OnPausePressed");
+		string picker = TestHost.Do("press OnMainMenuPressed");
+		Assert.Contains("chapter4: ", picker);
+		Assert.DoesNotContain("chapter5: ", picker);
 	}
 
 	[Fact]

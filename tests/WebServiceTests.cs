@@ -99,8 +99,11 @@ public class WebServiceTests : IDisposable
 	[Fact]
 	public void AdvancedCallsShowTheServiceAnswersAndFailWithoutHanging()
 	{
+		// A click on a button that the view does not draw is dropped, not kept for a later view.
 		TestHost.Boot("Test2");
+		TestHost.Do("button High Scores ...");
 		TestHost.Do("button Advanced ...");
+		Assert.True(Drawn("Button: Get data from service."));
 		TestHost.Do("type 0 bob");
 		Button("Post data to service.", "Response: [COMPLETED]");
 		Button("Get data from service.", "Response: \"bob\"");

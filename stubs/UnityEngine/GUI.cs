@@ -29,7 +29,8 @@ namespace UnityEngine
 		static int fieldIndex;
 
 		internal static void BeginPass() { Engine.GuiDrawn.Clear(); fieldIndex = 0; }
-		internal static void EndPass() => typed.Clear();
+		/// <summary>Typed text and clicks reach only what this pass drew; the rest are dropped.</summary>
+		internal static void EndPass() { typed.Clear(); clicks.Clear(); }
 
 		internal static void Draw(string what, string text) => Engine.GuiDrawn.Add(what + ": " + text);
 		internal static string TextureName(Texture t) => "<" + (t == null ? "none" : t.name) + ">";
