@@ -62,6 +62,16 @@ public class MenuTests
 		Assert.False(ES2.Load<bool>("firstTimer"));
 	}
 
+	/// <summary>The chapter's scene with the player's name, then on past it to the next screen.</summary>
+	static void SceneThen(int chapter, string next)
+	{
+		Assert.Equal("cutscene-" + chapter, SpriteOf("imgCutscene"));
+		Assert.Equal(Text("Cutscene-" + chapter, "Ann"), TestHost.TextOf("lblCutscene"));
+		TestHost.Do("press OnNextSequence");
+		TestHost.Do("wait 1");
+		Assert.Equal(next, Screen);
+	}
+
 	[Fact]
 	public void CutscenesShowTheIntroWithTheNameEachChaptersSceneAndTheOutro()
 	{
@@ -76,11 +86,7 @@ public class MenuTests
 		TestHost.Do("press OnNextSequence");
 		Assert.Equal(Text("Intro4-1", "Ann"), TestHost.TextOf("lblIntro2"));
 		TestHost.Do("press OnNextSequence");
-		Assert.Equal("cutscene-1", SpriteOf("imgCutscene"));
-		Assert.Equal(Text("Cutscene-1", "Ann"), TestHost.TextOf("lblCutscene"));
-		TestHost.Do("press OnNextSequence");
-		TestHost.Do("wait 1");
-		Assert.Equal("Game", Screen);
+		SceneThen(1, "Game");
 
 		// A chapter played before: its scene from the picker's story button, then back to the picker.
 		Save.unlockedLevels[2] = true;
@@ -88,11 +94,7 @@ public class MenuTests
 		TestHost.Do("load CampaignSelector");
 		TestHost.Do("press OnLevelSelect 3");
 		TestHost.Do("press OnStory");
-		Assert.Equal("cutscene-3", SpriteOf("imgCutscene"));
-		Assert.Equal(Text("Cutscene-3", "Ann"), TestHost.TextOf("lblCutscene"));
-		TestHost.Do("press OnNextSequence");
-		TestHost.Do("wait 1");
-		Assert.Equal("CampaignSelector", Screen);
+		SceneThen(3, "CampaignSelector");
 
 		// Chapter 6 finished: the outro.
 		Save.unlockedLevels[5] = true;
