@@ -10,7 +10,7 @@ public class Boing : MonoBehaviour
 	
 	private void Start()
 	{
-		origin = transform.position;
+		origin = transform.localPosition;
 		
 		iTween.MoveTo(gameObject, iTween.Hash(	
 			"x", origin.x + distance, 

@@ -227,6 +227,7 @@ public class CampaignSelector : MonoBehaviour
                     btnStory.SetActiveRecursively( true );
                     btnLeftStages.active = true;
                     btnRightStages.active = true;
+                    lblTrainParts.gameObject.active = true;
 
                     string text = Localization.instance.Get( "StoryTrainParts" );
                     // e.g. 7 parts collected shows as "7/20".
@@ -451,7 +452,7 @@ public class CampaignSelector : MonoBehaviour
     /// Escape backs out one step: stage panel to chapter strip, notice to Cancel, otherwise to the
     /// main menu.
     /// </summary>
-    private void FixedUpdate()
+    private void Update()
     {
         if ( Input.GetKeyDown( KeyCode.Escape ) )
         {

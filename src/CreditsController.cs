@@ -11,7 +11,7 @@ public class CreditsController : MonoBehaviour
 		Application.LoadLevel( "MainMenu" );
 	}
 
-    private void FixedUpdate()
+    private void Update()
     {
         if ( Input.GetKeyDown( KeyCode.Escape ) )
             OnMainMenu();

@@ -167,7 +167,9 @@ public class CutscenesController : MonoBehaviour
             // Chapter cutscenes and the outro have a single display, so the next advance ends the
             // scene.
             lastSequence = true;
-            StartCoroutine( "DisableCutscene", grpCutscene );
+            // Restarts the 25-second count, so the auto-advance ends the scene only once.
+            lastDisplayTime = Time.time;
+            StartCoroutine( "DisableCutscene", cutsceneType == TypeOutro ? grpOutro : grpCutscene );
         }
     }
 
@@ -180,7 +182,7 @@ public class CutscenesController : MonoBehaviour
         }
     }
 
-    private void FixedUpdate()
+    private void Update()
     {
         // Auto-advance after 25 seconds.
         if ( Time.time - lastDisplayTime > 25.0f )

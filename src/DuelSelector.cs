@@ -63,7 +63,7 @@ public class DuelSelector : MonoBehaviour
         Application.LoadLevel( "Game" );
 	}
 
-    private void FixedUpdate()
+    private void Update()
     {
         if ( Input.GetKeyDown( KeyCode.Escape ) )
             OnBack();

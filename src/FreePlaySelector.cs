@@ -23,8 +23,8 @@ public class FreePlaySelector : MonoBehaviour
             SingletonMonoBehaviour<GameController>.Instance.stage = 1;
         }
 
-        // A stage carried in from elsewhere above 99 is cut to 99 before display.
-        if ( SingletonMonoBehaviour<GameController>.Instance.stage < 0 )
+        // A stage carried in from elsewhere below 1 becomes 1, and above 99 is cut to 99, before display.
+        if ( SingletonMonoBehaviour<GameController>.Instance.stage < 1 )
             SingletonMonoBehaviour<GameController>.Instance.stage = 1;
         else if ( SingletonMonoBehaviour<GameController>.Instance.stage > 99 )
             SingletonMonoBehaviour<GameController>.Instance.stage = 99;
@@ -142,7 +142,7 @@ public class FreePlaySelector : MonoBehaviour
         Application.LoadLevel( "MainMenu" );
 	}
 
-    private void FixedUpdate()
+    private void Update()
     {
         if ( Input.GetKeyDown( KeyCode.Escape ) )
             OnBack();

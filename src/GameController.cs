@@ -310,7 +310,7 @@ public class GameController : SingletonMonoBehaviour<GameController>
             else
             {
                 if (level <= MAXSTORYLEVELS && stage <= MAXSECRETSTAGES)
-                    SingletonMonoBehaviour<SaveGameController>.Instance.playedStoryStages[(level-1) * MAXSECRETSTAGES + stage - 1] = true;
+                    SingletonMonoBehaviour<SaveGameController>.Instance.playedSecretStages[(level-1) * MAXSECRETSTAGES + stage - 1] = true;
                 
                 float[,] tempPuzzle = ReadStage(stage);
                 lastPuzzle = stageData.ShowPuzzle(tempPuzzle, horizontalSize, verticalSize, pipePairs, level);

@@ -95,7 +95,7 @@ public class GarageController : MonoBehaviour {
         Application.LoadLevel("MainMenu");
     }
 
-    void FixedUpdate() {
+    void Update() {
         if (Input.GetKeyDown(KeyCode.Escape)) {
             OnBack();
         }

@@ -357,7 +357,7 @@ public class HUDController : MonoBehaviour {
 		grpHowToPlay.SetActiveRecursively(false);
 	}
 
-	private void FixedUpdate() {
+	private void Update() {
 		// The back key pauses only while gameState is 1.
 		if (Input.GetKeyDown(KeyCode.Escape) && SingletonMonoBehaviour<GameController>.Instance.gameState == 1) {
 			OnPausePressed();

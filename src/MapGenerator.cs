@@ -85,6 +85,7 @@ public class MapGenerator : MonoBehaviour {
 
 		if (assignedPairs != pipePairs) {
 			Debug.LogError("Brute force limit reached. Cannot find puzzle solution");
+			return null;
 		}
 
 		// Removes the positive path cells so that only the endpoints stay visible in the returned
@@ -122,8 +123,8 @@ public class MapGenerator : MonoBehaviour {
 			if (k < puzzleCount - 1)
 				textForWrite += "\n";
 		}
-		SaveGeneratedPuzzles(textForWrite, "generatedPuzzles.txt");
-		Debug.Log(puzzleCount + " puzzles successfully generated and saved as: generatedPuzzles.txt");
+		if (SaveGeneratedPuzzles(textForWrite, "generatedPuzzles.txt"))
+			Debug.Log(puzzleCount + " puzzles successfully generated and saved as: generatedPuzzles.txt");
 	}
 
 	/// <summary>
@@ -135,9 +136,9 @@ public class MapGenerator : MonoBehaviour {
 		int totalGrids = horizontalSize * verticalSize;
 		int movementSum = 0, failedDraws = 0;
 		
-		if (totalGrids < movementLimits.Count * 3) {
-			Debug.LogError("Grid size must be larger to be partitioned");
-			return movementLimits;
+		// The cut points below need 3 cells at each end and 4 between them.
+		if (totalGrids < pipePairs * 4 - 2) {
+			throw new UnityException("Grid size must be larger to be partitioned");
 		}
 		
 		for (int i = 0; i < pipePairs - 1; i++) {
@@ -243,6 +244,8 @@ public class MapGenerator : MonoBehaviour {
 			foreach (Vector2 edge in edgesDictionary.Keys) {
 				listOfCorners.Remove(edge);
 			}
+			// Where every free side is a corner, the start stays among all the sides.
+			if (listOfCorners.Count > 0) listOfSides = listOfCorners;
 			nextAvailableGrid = listOfSides[(Random.Range(0, listOfSides.Count))];
 		}
 		
@@ -306,6 +309,8 @@ public class MapGenerator : MonoBehaviour {
 
 			// Rejects paths whose two endpoints touch, since such a pair would be trivial.
 			if (i == movementLimit && Vector2.Distance(paths[pairIndex][0], paths[pairIndex][movementLimit - 1]) <= 1f) {
+				CleanPuzzle(true, paths[pairIndex]);
+				paths[pairIndex].Clear();
 				return false;
 			}
 		}
@@ -490,16 +495,18 @@ public class MapGenerator : MonoBehaviour {
 		}
 	}
 
-	private void SaveGeneratedPuzzles(string textToWrite, string filename) {
+	private bool SaveGeneratedPuzzles(string textToWrite, string filename) {
 		try {
 			// Overwrites the file under Assets/Resources relative to the working directory.
 			System.IO.TextWriter tw = new System.IO.StreamWriter("Assets/Resources/" + filename);
 			tw.Flush();
 			tw.Write(textToWrite);
 			tw.Close();
+			return true;
 		}
 		catch (System.IO.IOException e) {
 			Debug.LogError(e.Message);
+			return false;
 		}
 	}
 }

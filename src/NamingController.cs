@@ -72,7 +72,7 @@ public class NamingController : MonoBehaviour {
 		}
 	}
 	
-	void FixedUpdate () {
+	void Update () {
 		if (Input.GetKeyDown(KeyCode.Escape)) {
 			Application.LoadLevel ("MainMenu");
 		}	

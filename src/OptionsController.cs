@@ -172,7 +172,7 @@ public class OptionsController : MonoBehaviour {
         txtNotification.Commit();
 	}
 	
-	void FixedUpdate () {
+	void Update () {
         if (Input.GetKeyDown(KeyCode.Escape)) {
 			OnMainMenu();
 		}

@@ -22,6 +22,7 @@ public class RandomSelector : MonoBehaviour {
 			SingletonMonoBehaviour<GameController>.Instance.pipePairs = 5;
 		}
 
+        txtNotice.active = false;
         PuzzleValidation();
 
 		txtHorizontal.text = SingletonMonoBehaviour<GameController>.Instance.horizontalSize.ToString ();
@@ -32,8 +33,6 @@ public class RandomSelector : MonoBehaviour {
 
 		txtPairs.text = SingletonMonoBehaviour<GameController>.Instance.pipePairs.ToString ();
 		txtPairs.Commit ();
-
-        txtNotice.active = false;
 
         if (!AudioController.IsPlaying("Menu")) AudioController.PlayMusic("Menu");
 	}
@@ -147,7 +146,7 @@ public class RandomSelector : MonoBehaviour {
 		Application.LoadLevel ("MainMenu");
 	}
 
-	void FixedUpdate () {
+	void Update () {
 		if (Input.GetKeyDown (KeyCode.Escape)) {
 			OnBack ();
 		}

@@ -14,6 +14,7 @@ public class SaveGameController : SingletonMonoBehaviour<SaveGameController>
 	public bool 	 	  [] unlockedLevels;
 	public bool 	 	  [] unlockedSecretLevels;
 	public List<bool> 	   playedStoryStages;
+	public List<bool> 	   playedSecretStages;
 	public List<int> 	   storyStarsCollected;
 	public List<int> 	   extendedStoryStarsCollected;
 	public List<int> 	   secretStarsCollected;
@@ -62,6 +63,7 @@ public class SaveGameController : SingletonMonoBehaviour<SaveGameController>
 		unlockedLevels     = new bool[8];
 		unlockedSecretLevels = new bool[7];
 		playedStoryStages  = new List<bool>(new bool[160]);
+		playedSecretStages = new List<bool>(new bool[140]);
 		storyStarsCollected = new List<int>(new int[160]);
 		extendedStoryStarsCollected = new List<int>(new int[120]);
 		secretStarsCollected   = new List<int>(new int[140]);
@@ -105,6 +107,7 @@ public class SaveGameController : SingletonMonoBehaviour<SaveGameController>
 			ES2.Save(unlockedLevels, "storyLevelProgress");
 			ES2.Save(unlockedSecretLevels, "secretLevelProgress");
 			ES2.Save(playedStoryStages, "storyStagesProgress");
+			ES2.Save(playedSecretStages, "secretStagesProgress");
 			ES2.Save(storyStarsCollected, "storyStars");
 			ES2.Save(extendedStoryStarsCollected, "extendedStoryStars");
 			ES2.Save(secretStarsCollected, "secretStars");
@@ -153,6 +156,7 @@ public class SaveGameController : SingletonMonoBehaviour<SaveGameController>
 			//Load progress
 			if(ES2.Exists("storyLevelProgress")) 	 	{ unlockedLevels = ES2.LoadArray<bool>("storyLevelProgress"); 		 }
 			if(ES2.Exists("storyStagesProgress"))    	{ playedStoryStages = ES2.LoadList<bool>("storyStagesProgress");  	 }
+			if(ES2.Exists("secretStagesProgress"))    	{ playedSecretStages = ES2.LoadList<bool>("secretStagesProgress");  	 }
 			if(ES2.Exists("storyStars")) 			    { 	storyStarsCollected = ES2.LoadList<int>("storyStars");			 }
 			if(ES2.Exists("extendedStoryStars")) 		{   extendedStoryStarsCollected = ES2.LoadList<int>("extendedStoryStars"); 		 }
 
@@ -206,6 +210,7 @@ public class SaveGameController : SingletonMonoBehaviour<SaveGameController>
 		unlockedLevels     = new bool[8];
 		unlockedSecretLevels = new bool[7];
 		playedStoryStages  = new List<bool>(new bool[160]);
+		playedSecretStages = new List<bool>(new bool[140]);
 		storyStarsCollected = new List<int>(new int[160]);
 		extendedStoryStarsCollected = new List<int>(new int[120]);
 		secretStarsCollected   = new List<int>(new int[140]);

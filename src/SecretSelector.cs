@@ -479,6 +479,8 @@ public class SecretSelector : MonoBehaviour {
 		// A result ends the waiting timeout, so its failure message never overwrites this one.
 		StopCoroutine("ProcessingTransaction");
 		
+		// The result may come after Escape closed the wait, so the notification takes the menu again.
+		currentMenu = 0;
 		objNotification.SetActiveRecursively(true);
 		
 		btnOKNotification.SetActiveRecursively(true);
@@ -521,7 +523,7 @@ public class SecretSelector : MonoBehaviour {
 	/// Escape steps back one level: from the stage grid to the carousel, from a notification to a
 	/// cancel, and from the carousel to the main menu.
 	/// </summary>
-	void FixedUpdate () {
+	void Update () {
 		if(Input.GetKeyDown(KeyCode.Escape)) {
 			if(currentMenu == 2) {
 				OnBackToChapter();

@@ -667,7 +667,7 @@ public class ShopController : MonoBehaviour
 		btnTapjoy.SetActiveRecursively(false);
 	}
 	
-	void FixedUpdate ()
+	void Update ()
 	{
 		if (Input.GetKeyDown(KeyCode.Escape))
 		{

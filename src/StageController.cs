@@ -238,9 +238,8 @@ public class StageController : MonoBehaviour
 		mg.horizontalSize = horizontalSize;
 		mg.verticalSize = verticalSize;
 		gridsPipeMap = GetComponent<MapGenerator>().GeneratePuzzle(horizontalSize, verticalSize, noOfPipeColors);
-		// A freshly allocated array is never reference-equal to the result, so this comparison is
-		// never true.
-		if (gridsPipeMap == new float[0, 0])
+		// The generator gives null when it could not place every pair.
+		if (gridsPipeMap == null)
 		{
 			return null;
 		}

@@ -127,8 +127,8 @@ public class TapjoyManager : SingletonMonoBehaviour<TapjoyManager>
 	{
 		Debug.LogError("Tapjoy is closing view: " + viewType.ToString());
 		// Closing the offer wall refreshes the balance so points earned there are reported through
-		// TapjoyCheckPoints.
-		TapjoyPlugin.GetTapPoints();
+		// TapjoyCheckPoints, unless a transaction waits, whose reply the refresh would end.
+		if (!isConnecting) TapjoyPlugin.GetTapPoints();
 	}
 	#endregion
 	
@@ -149,7 +149,8 @@ public class TapjoyManager : SingletonMonoBehaviour<TapjoyManager>
 	{
 		if (isLoggedIn)
 		{
-			TapjoyPlugin.GetTapPoints();
+			// Sent only when no transaction waits; the busy case is rejected by ProcessingTransaction.
+			if (!isConnecting) TapjoyPlugin.GetTapPoints();
 			// Started after the request is sent; the result callback clears isConnecting, which
 			// ends the wait, and after 30 seconds with no reply a timeout failure is reported.
 			StartCoroutine("ProcessingTransaction", 30f);
@@ -165,7 +166,7 @@ public class TapjoyManager : SingletonMonoBehaviour<TapjoyManager>
 	{
 		if (isLoggedIn)
 		{
-			TapjoyPlugin.SpendTapPoints(pointsToSpend);
+			if (!isConnecting) TapjoyPlugin.SpendTapPoints(pointsToSpend);
 			StartCoroutine("ProcessingTransaction", 30f);
 		}
 		else

@@ -1,4 +1,5 @@
 using System.Collections.Generic;
+using System.Linq;
 using UnityEngine;
 using Xunit;
 
@@ -26,5 +27,13 @@ public class MapGeneratorTests
 		MapGenerator generator = new GameObject("Stage").AddComponent<MapGenerator>();
 		UnityException e = Assert.Throws<UnityException>(() => generator.GeneratePuzzle(5, 5, 6));
 		Assert.Equal("Too many pipe pairs", e.Message);
+	}
+
+	[Fact]
+	public void ABoardThatCannotBeMadeComesBackNullToTheStage()
+	{
+		TestHost.Boot("Game");
+		// On 2 x 2 the one pair's ends always touch, so every walk is rejected.
+		Assert.Null(Program.Components<StageController>().First().RandomPuzzle(2, 2, 1, 1));
 	}
 }

@@ -119,6 +119,11 @@ public class MenuTests
 		Save.storyStarsCollected[0] = 3;
 		Save.storyStarsCollected[1] = 1;
 		Save.trainParts[0] = 7;
+		// Chapter 7 has no parts count; chapter 1 shows its count again after it.
+		Save.unlockedLevels[6] = true;
+		TestHost.Do("press OnLevelSelect 7");
+		Assert.Null(TestHost.Find("lblTrainParts"));
+		TestHost.Do("press OnBackToChapter");
 		TestHost.Do("press OnLevelSelect 1");
 		Assert.Equal(Text("StoryTrainParts", "7/20"), TestHost.TextOf("lblTrainParts"));
 		Assert.Equal(new[] { 3, 1, 0 }, new[] { Stars("stage1"), Stars("stage2"), Stars("stage3") });
@@ -240,6 +245,29 @@ public class MenuTests
 		Assert.Equal("MainMenu", Screen);
 	}
 
+	/// <summary>The back key is read on every frame, also on one too short for a fixed step; in play it pauses.</summary>
+	[Theory]
+	[InlineData("Naming", "MainMenu")]
+	[InlineData("Cutscenes", "MainMenu")]
+	[InlineData("CampaignSelector", "MainMenu")]
+	[InlineData("FreePlaySelector", "MainMenu")]
+	[InlineData("RandomSelector", "MainMenu")]
+	[InlineData("SecretSelector", "MainMenu")]
+	[InlineData("DuelSelector", "MainMenu")]
+	[InlineData("Shop", "MainMenu")]
+	[InlineData("Settings", "MainMenu")]
+	[InlineData("Credits", "MainMenu")]
+	[InlineData("Garage", "MainMenu")]
+	[InlineData("Game", "Game")]
+	public void BackKeyActsOnAFrameWithoutAFixedStep(string screen, string back)
+	{
+		TestHost.Boot(screen);
+		Engine.PressKey(KeyCode.Escape);
+		Engine.Frame(0.001f);
+		Assert.Equal(back, Screen);
+		if (screen == "Game") Assert.NotEqual(1, Game.gameState);
+	}
+
 	[Fact]
 	public void EveryScreensTextsComeFromTheLanguageFileWithPlaceholdersFilled()
 	{
@@ -303,5 +331,24 @@ public class MenuTests
 		string first = Program.Look(name);
 		TestHost.Frames(10);
 		Assert.NotEqual(first, Program.Look(name));
+	}
+
+	[Fact]
+	public void BoingMovesByItsDistanceUnderAMovedParent()
+	{
+		TestHost.Boot();
+		GameObject parent = new GameObject("parent");
+		parent.transform.position = new Vector3(100, 50, 0);
+		GameObject arrow = new GameObject("arrow");
+		arrow.transform.parent = parent.transform;
+		arrow.transform.localPosition = new Vector3(5, 0, 0);
+		Boing boing = arrow.AddComponent<Boing>();
+		float farthest = 5;
+		for (int i = 0; i < 30; i++)
+		{
+			Engine.Frame();
+			farthest = System.Math.Max(farthest, arrow.transform.localPosition.x);
+		}
+		Assert.Equal(5 + boing.distance, farthest, 1);
 	}
 }

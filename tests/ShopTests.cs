@@ -112,6 +112,13 @@ public class ShopTests : IDisposable
 		Assert.Equal(Text("InAppSuccess"), TestHost.TextOf("txtNotification"));
 		Assert.True(Save.usaLevelsUnlocked);
 		Assert.Equal(1, TapjoyPlugin.Points);
+
+		// A second spend while the first waits is rejected and spends nothing.
+		TapjoyPlugin.TestSetPoints(2 * price);
+		TestHost.Manager<TapjoyManager>().SpendPoints(price);
+		TestHost.Manager<TapjoyManager>().SpendPoints(price);
+		TestHost.Frames();
+		Assert.Equal(price, TapjoyPlugin.Points);
 	}
 
 	[Fact]

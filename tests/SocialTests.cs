@@ -34,6 +34,7 @@ public class SocialTests
 		Assert.Equal((int)GAMEMODE.SECRET, game.gameMode);
 		Assert.Equal(4, game.level);
 		Assert.Equal(2, game.stage);
+		Assert.DoesNotContain(true, Save.playedStoryStages);
 
 		// Back from the stage, the carousel is on that chapter.
 		TestHost.Do("press OnPausePressed");

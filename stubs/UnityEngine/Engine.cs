@@ -30,6 +30,9 @@ namespace UnityEngine
 		internal static readonly List<Coroutine> coroutines = new List<Coroutine>();
 		internal static readonly List<InvokeEntry> invokes = new List<InvokeEntry>();
 		internal static string pendingLevel;
+		// Game time not yet run as fixed steps.
+		static float fixedLeft;
+		const float FixedStep = 0.02f;
 
 		internal sealed class InvokeEntry
 		{
@@ -58,7 +61,11 @@ namespace UnityEngine
 			Input.BeginFrame();
 			foreach (var b in behaviours.ToArray())
 				if (b.live && !b.started && !b.destroyed) { b.started = true; Message(b, "Start"); }
-			Pass("FixedUpdate");
+			// Fixed steps of 0.02 s of game time, so a frame runs none, one or several of them.
+			float frameDelta = Time.deltaTime;
+			Time.deltaTime = FixedStep;
+			for (fixedLeft += frameDelta; fixedLeft >= FixedStep; fixedLeft -= FixedStep) Pass("FixedUpdate");
+			Time.deltaTime = frameDelta;
 			Pass("Update");
 			StepCoroutines();
 			RunInvokes();
@@ -141,6 +148,7 @@ namespace UnityEngine
 			Printed.Clear(); Errors.Clear(); GuiDrawn.Clear();
 			GUI.clicks.Clear(); GUI.typed.Clear();
 			FrameCount = 0;
+			fixedLeft = 0;
 			Time.Reset();
 			Input.Reset();
 			Application.loadedLevelName = "";
