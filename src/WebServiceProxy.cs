@@ -251,7 +251,10 @@ public class WebServiceProxy : MonoBehaviour
 				disposeWww();
 			}
 			else {
-				_cancelled = true;
+				// The cleanup below drops the WWW and returns to IDLE at once, so the polling
+				// coroutine is stopped here too, before it could read the null WWW or cancel the
+				// next request.
+				StopAllCoroutines();
 			}
 		}
 

@@ -224,6 +224,26 @@ public class WebServiceTests : IDisposable
 	}
 
 	[Fact]
+	public void ResetWhilePollingLeavesTheNextRequestToRun()
+	{
+		TestHost.Boot();
+		WebServiceProxy proxy = Client();
+		TcpListener silent = Service.Silent();
+		try
+		{
+			proxy.GET(Service.Url + "GetData", 5f);
+			TestHost.Frames(3);
+			proxy.Reset();
+		}
+		finally { silent.Stop(); }
+		Service.Up();
+		Assert.Equal(EnumWebServiceProxyState.STARTED, proxy.POST(Service.Url + "PostData", "taken"));
+		Assert.True(Service.Until(() => states.Count == 1));
+		Assert.Equal(EnumWebServiceProxyState.COMPLETED, states[0]);
+		Assert.Equal("taken", WebService.LastData);
+	}
+
+	[Fact]
 	public void ProxyReportsAnErrorReplyAndTimesOutInGameTime()
 	{
 		TestHost.Boot();
