@@ -204,10 +204,13 @@ public class Test2 : MonoBehaviour {
 		
 		// Make sure to add the OnCompleted event listener before making another request
 		EnumWebServiceProxyState proxyResponseState = proxy.POST(url + "SuggestPrice", _cost);
-		// When the request fails to start, no completion handler runs, so busy stays set and the
-		// thanks message never appears.
-		if(proxyResponseState != EnumWebServiceProxyState.STARTED)
+		// When the request fails to start, no completion handler runs, so the proxy is disposed
+		// and busy cleared here. The thanks message does not appear.
+		if(proxyResponseState != EnumWebServiceProxyState.STARTED) {
 			writeConsole("Unable to suggest price.  " + proxyResponseState.ToString());
+			proxy.Dispose();
+			setBusy(false);
+		}
 	}
 	
 	private void showAbout()
