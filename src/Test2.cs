@@ -310,11 +310,17 @@ public class Test2 : MonoBehaviour {
 		
 		// Make sure to add the OnCompleted event listener before making another request
 		EnumWebServiceProxyState proxyResponseState = proxy.POST(url + "PostChatMessage", _hashJson);
-		if(proxyResponseState != EnumWebServiceProxyState.STARTED)
+		// No send handler runs when the POST did not start, so the proxy is disposed, busy
+		// cleared and polling restarted here, and the typed text is kept.
+		if(proxyResponseState != EnumWebServiceProxyState.STARTED) {
 			writeConsole("Chat message NOT posted.  " + proxyResponseState.ToString());
+			proxy.Dispose();
+			setChatBusy(false);
+			Invoke("receiveChatMessages", _chatReceiveTimeout);
+			return;
+		}
 		
-		// The message box is cleared even when the POST did not start, so a failed send still
-		// drops the typed text.
+		// The message box is cleared once the POST has started.
 		_chatMessagePosted = _chatMessage;
 		_chatMessage = string.Empty;
 	}
@@ -350,7 +356,12 @@ public class Test2 : MonoBehaviour {
 		_chatRecieveTimer.Start();
 		
 		// Make sure to add the OnCompleted event listener before making another request
-		proxy.POST(url + "GetChatMessages", _chatRetrievalTimestamp.ToString("MM/dd/yyyy hh:mm:ss.fff tt"), null, _chatReceiveTimeout);
+		// When the POST did not start no handler reschedules the poll, so it is done here.
+		if(proxy.POST(url + "GetChatMessages", _chatRetrievalTimestamp.ToString("MM/dd/yyyy hh:mm:ss.fff tt"), null, _chatReceiveTimeout) != EnumWebServiceProxyState.STARTED) {
+			proxy.Dispose();
+			setChatBusy(false);
+			Invoke("receiveChatMessages", _chatReceiveTimeout);
+		}
 	}
 	
 	private void parseChatMessageHistory(string text)
