@@ -337,6 +337,14 @@ public class Test2 : MonoBehaviour {
 		
 		// Make sure to add the OnCompleted event listener before making another request
 		writeConsole("Request Status: " + proxy.GET(url + "GetServerTime", _chatReceiveTimeout));
+		// No handler runs when the GET did not start, so chat is disabled here as on a failed
+		// reply.
+		if(proxy.State != EnumWebServiceProxyState.STARTED) {
+			proxy.Dispose();
+			_chatDisabled = true;
+			writeConsole("Failed to get server time. Chat is disabled!");
+			setChatBusy(false);
+		}
 	}
 	
 	public void receiveChatMessages()
