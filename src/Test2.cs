@@ -422,6 +422,8 @@ public class Test2 : MonoBehaviour {
 			writeConsole(ex.Message);
 			writeConsole("Failed to get server time. Chat is disabled!");
 		}
+		// Remove the HandleProxyOnCompleted from the event listener after done w/ using proxy. This is not necessary if you destroy it at this point.
+		((WebServiceProxy)sender).Dispose();
 		setChatBusy(false);
 	}
 	
