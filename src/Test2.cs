@@ -678,7 +678,7 @@ public class Test2 : MonoBehaviour {
 			GUILayout.FlexibleSpace();
 			if(GUILayout.Button("Send", GUILayout.Width (50))) 
 			{
-				if(!_isChatBusy) {
+				if(!_isChatBusy && !_chatDisabled) {
 					if(!string.IsNullOrEmpty(_chatMessage) && !string.IsNullOrEmpty(_chatNick)) {
 						sendChatMessage();
 					} else {
