@@ -532,6 +532,12 @@ public class Test2 : MonoBehaviour {
 				
 				// Make sure to add the OnCompleted event listener before making another request
 				writeConsole("Request Status: " + proxy.POST(url + "PostScore", _hashJson, null, _advancedTimeout));
+				// No handler runs for a request that did not start, so its proxy and busy are
+				// cleared here (likewise for each button below).
+				if(proxy.State != EnumWebServiceProxyState.STARTED) {
+					proxy.Dispose();
+					setBusy(false);
+				}
 			}
 			if(GUILayout.Button("Get the last 10 posted scores.")) {
 				
@@ -546,6 +552,10 @@ public class Test2 : MonoBehaviour {
 				
 				// Make sure to add the OnCompleted event listener before making another request
 				writeConsole("Request Status: " + proxy.GET(url + "Get10Scores", _advancedTimeout));
+				if(proxy.State != EnumWebServiceProxyState.STARTED) {
+					proxy.Dispose();
+					setBusy(false);
+				}
 			}
 			
 			GUILayout.EndVertical();
@@ -578,6 +588,10 @@ public class Test2 : MonoBehaviour {
 				
 				// Make sure to add the OnCompleted event listener before making another request
 				writeConsole("Request Status: " + proxy.GET(url + "GetData", _advancedTimeout));
+				if(proxy.State != EnumWebServiceProxyState.STARTED) {
+					proxy.Dispose();
+					setBusy(false);
+				}
 			}
 			if(GUILayout.Button("Post data to service.")) {
 				setBusy(true);
@@ -590,6 +604,10 @@ public class Test2 : MonoBehaviour {
 				
 				// Make sure to add the OnCompleted event listener before making another request
 				writeConsole("Request Status: " + proxy.POST(url + "PostData", _inputText, null, _advancedTimeout));
+				if(proxy.State != EnumWebServiceProxyState.STARTED) {
+					proxy.Dispose();
+					setBusy(false);
+				}
 			}
 			if(GUILayout.Button("Post data to service and return it.")) {
 				setBusy(true);
@@ -602,6 +620,10 @@ public class Test2 : MonoBehaviour {
 				
 				// Make sure to add the OnCompleted event listener before making another request
 				writeConsole("Request Status: " + proxy.POST(url + "PostDataAndReturn", _inputText, null, _advancedTimeout));
+				if(proxy.State != EnumWebServiceProxyState.STARTED) {
+					proxy.Dispose();
+					setBusy(false);
+				}
 			}	
 			if(GUILayout.Button("Post data to service using custom headers only.")) {
 				setBusy(true);
@@ -621,6 +643,10 @@ public class Test2 : MonoBehaviour {
 				
 				// Make sure to add the OnCompleted event listener before making another request
 				writeConsole("Request Status: " + proxy.POST(url + "Login", "null", headers, _advancedTimeout));
+				if(proxy.State != EnumWebServiceProxyState.STARTED) {
+					proxy.Dispose();
+					setBusy(false);
+				}
 			}		
 			
 			GUILayout.EndVertical();
