@@ -781,7 +781,7 @@ public class Test2 : MonoBehaviour {
 			// the body.
 			writeConsole("Response: " + e.Response.responseHeaders["X-AUTH-RESPONSE"]);
 		}
-		else {
+		else if(e.State == EnumWebServiceProxyState.ERROR) {
 			writeConsole("Error: " + e.Response.error);
 		}
 		// Remove the HandleProxyOnCompleted from the event listener after done w/ using proxy. This is not necessary if you destroy it at this point.
