@@ -456,8 +456,9 @@ public class Test2 : MonoBehaviour {
 	private void HandleProxyChatSendOnCompleted(object sender, WebServiceProxyResponseArgs e)
 	{
 		// The send reply is parsed before its state is checked. A failed send with empty text
-		// returns early inside the parser.
-		parseChatMessageHistory(e.Response.text);
+		// returns early inside the parser, and a timed-out or cancelled send has no reply.
+		if(e.Response != null)
+			parseChatMessageHistory(e.Response.text);
 		
 		if(e.State != EnumWebServiceProxyState.COMPLETED) {
 			writeConsole("Chat Send Response: [" + e.State.ToString() + "]");
