@@ -739,11 +739,13 @@ public class Test2 : MonoBehaviour {
 		// Remove the HandleProxyOnCompleted from the event listener after done w/ using proxy. This is not necessary if you destroy it at this point.
 		((WebServiceProxy)sender).Dispose();
 		setBusy(false);
-		// Once a suggestion finishes, with any outcome, the price input is hidden for good. The
-		// thanks text clears 3 seconds later.
-		_costSuggested = true;
-		_showThanks = true;
-		Invoke("hideThanks", 3.0f);
+		// Once a suggestion is received, the price input is hidden for good. The thanks text
+		// clears 3 seconds later. A failed suggestion keeps the input for another try.
+		if(e.State == EnumWebServiceProxyState.COMPLETED) {
+			_costSuggested = true;
+			_showThanks = true;
+			Invoke("hideThanks", 3.0f);
+		}
 	}
 	
 	private void HandleProxyPostScoreOnCompleted(object sender, WebServiceProxyResponseArgs e)
