@@ -87,6 +87,17 @@ public class Test2 : MonoBehaviour {
 		return this.gameObject.AddComponent<WebServiceProxy>();
 	}
 
+	/// <summary>
+	/// No handler runs for a request that did not start, so its proxy is disposed and busy cleared here.
+	/// </summary>
+	private void releaseUnstarted(WebServiceProxy proxy)
+	{
+		if(proxy.State != EnumWebServiceProxyState.STARTED) {
+			proxy.Dispose();
+			setBusy(false);
+		}
+	}
+
 	private void writeWelcomeMessage()
 	{
 		writeConsole("Welcome to the Web Services Connectivity Kit.", false);
@@ -204,13 +215,11 @@ public class Test2 : MonoBehaviour {
 		
 		// Make sure to add the OnCompleted event listener before making another request
 		EnumWebServiceProxyState proxyResponseState = proxy.POST(url + "SuggestPrice", _cost);
-		// When the request fails to start, no completion handler runs, so the proxy is disposed
-		// and busy cleared here. The thanks message does not appear.
-		if(proxyResponseState != EnumWebServiceProxyState.STARTED) {
+		// When the request fails to start, no completion handler runs, so the thanks message
+		// never appears.
+		if(proxyResponseState != EnumWebServiceProxyState.STARTED)
 			writeConsole("Unable to suggest price.  " + proxyResponseState.ToString());
-			proxy.Dispose();
-			setBusy(false);
-		}
+		releaseUnstarted(proxy);
 	}
 	
 	private void showAbout()
@@ -533,12 +542,7 @@ public class Test2 : MonoBehaviour {
 				
 				// Make sure to add the OnCompleted event listener before making another request
 				writeConsole("Request Status: " + proxy.POST(url + "PostScore", _hashJson, null, _advancedTimeout));
-				// No handler runs for a request that did not start, so its proxy and busy are
-				// cleared here (likewise for each button below).
-				if(proxy.State != EnumWebServiceProxyState.STARTED) {
-					proxy.Dispose();
-					setBusy(false);
-				}
+				releaseUnstarted(proxy);
 			}
 			if(GUILayout.Button("Get the last 10 posted scores.")) {
 				
@@ -553,10 +557,7 @@ public class Test2 : MonoBehaviour {
 				
 				// Make sure to add the OnCompleted event listener before making another request
 				writeConsole("Request Status: " + proxy.GET(url + "Get10Scores", _advancedTimeout));
-				if(proxy.State != EnumWebServiceProxyState.STARTED) {
-					proxy.Dispose();
-					setBusy(false);
-				}
+				releaseUnstarted(proxy);
 			}
 			
 			GUILayout.EndVertical();
@@ -589,10 +590,7 @@ public class Test2 : MonoBehaviour {
 				
 				// Make sure to add the OnCompleted event listener before making another request
 				writeConsole("Request Status: " + proxy.GET(url + "GetData", _advancedTimeout));
-				if(proxy.State != EnumWebServiceProxyState.STARTED) {
-					proxy.Dispose();
-					setBusy(false);
-				}
+				releaseUnstarted(proxy);
 			}
 			if(GUILayout.Button("Post data to service.")) {
 				setBusy(true);
@@ -605,10 +603,7 @@ public class Test2 : MonoBehaviour {
 				
 				// Make sure to add the OnCompleted event listener before making another request
 				writeConsole("Request Status: " + proxy.POST(url + "PostData", _inputText, null, _advancedTimeout));
-				if(proxy.State != EnumWebServiceProxyState.STARTED) {
-					proxy.Dispose();
-					setBusy(false);
-				}
+				releaseUnstarted(proxy);
 			}
 			if(GUILayout.Button("Post data to service and return it.")) {
 				setBusy(true);
@@ -621,10 +616,7 @@ public class Test2 : MonoBehaviour {
 				
 				// Make sure to add the OnCompleted event listener before making another request
 				writeConsole("Request Status: " + proxy.POST(url + "PostDataAndReturn", _inputText, null, _advancedTimeout));
-				if(proxy.State != EnumWebServiceProxyState.STARTED) {
-					proxy.Dispose();
-					setBusy(false);
-				}
+				releaseUnstarted(proxy);
 			}	
 			if(GUILayout.Button("Post data to service using custom headers only.")) {
 				setBusy(true);
@@ -644,10 +636,7 @@ public class Test2 : MonoBehaviour {
 				
 				// Make sure to add the OnCompleted event listener before making another request
 				writeConsole("Request Status: " + proxy.POST(url + "Login", "null", headers, _advancedTimeout));
-				if(proxy.State != EnumWebServiceProxyState.STARTED) {
-					proxy.Dispose();
-					setBusy(false);
-				}
+				releaseUnstarted(proxy);
 			}		
 			
 			GUILayout.EndVertical();
