@@ -96,7 +96,7 @@ public class CampaignSelector : MonoBehaviour
 			if ( !SingletonMonoBehaviour<SaveGameController>.Instance.unlockedLevels[a] )
 			{
 				// Set lock color icons to levels.
-				if ( a < 6 ) // Campaign levels.
+				if ( a < GameController.MAXSTORYLEVELS ) // Campaign levels.
 				{
 					btnLevels[a].spriteId = btnLevels[a].GetSpriteIdByName( "stage-select-lock" );
 				}
@@ -123,9 +123,9 @@ public class CampaignSelector : MonoBehaviour
 	{
 		// Refresh stage icons.
 
-		for ( int stage_count = 0; stage_count < 20; stage_count++ )
+		for ( int stage_count = 0; stage_count < GameController.MAXSTORYSTAGES; stage_count++ )
 		{
-			int offset = currentPage * 20;
+			int offset = currentPage * GameController.MAXSTORYSTAGES;
 
 			btnStages[stage_count].transform.FindChild("TextMesh").gameObject.active = true;
 
@@ -135,12 +135,12 @@ public class CampaignSelector : MonoBehaviour
 
             if ( currentPage == 0 )
             {
-                stageStars = SingletonMonoBehaviour<SaveGameController>.Instance.storyStarsCollected[(SingletonMonoBehaviour<GameController>.Instance.level - 1) * 20 + stage_count];
+                stageStars = SingletonMonoBehaviour<SaveGameController>.Instance.storyStarsCollected[(SingletonMonoBehaviour<GameController>.Instance.level - 1) * GameController.MAXSTORYSTAGES + stage_count];
 
             }
             else
             {
-                stageStars = SingletonMonoBehaviour<SaveGameController>.Instance.extendedStoryStarsCollected[(SingletonMonoBehaviour<GameController>.Instance.level - 1) * 20 + stage_count];
+                stageStars = SingletonMonoBehaviour<SaveGameController>.Instance.extendedStoryStarsCollected[(SingletonMonoBehaviour<GameController>.Instance.level - 1) * GameController.MAXSTORYSTAGES + stage_count];
             }
 
             // Any count other than 1-3, including 0, hides all three stars.
@@ -190,11 +190,11 @@ public class CampaignSelector : MonoBehaviour
             // Locked chapters 1-6 show an info notice with no Cancel, and OK returns to the strip.
             // Locked chapters 7-8 offer the shop. Chapters above 8 skip both checks and open
             // directly.
-            if ( levelNumber <= 6 && !SingletonMonoBehaviour<SaveGameController>.Instance.unlockedLevels[levelNumber - 1] )
+            if ( levelNumber <= GameController.MAXSTORYLEVELS && !SingletonMonoBehaviour<SaveGameController>.Instance.unlockedLevels[levelNumber - 1] )
             {
-                // 0 is MenuNotification, which blocks the other handlers until OK or Cancel.
+                // MenuNotification blocks the other handlers until OK or Cancel.
                 // lastMenu is left as it was so Cancel can return to it.
-                currentMenu = 0;
+                currentMenu = MenuNotification;
                 notificationType = NotificationLevelUnlock;
 
                 objNotification.SetActiveRecursively( true );
@@ -204,9 +204,9 @@ public class CampaignSelector : MonoBehaviour
                 txtNotification.text = Localization.instance.Get( "StoryUnlock" ).Replace( "\\n", "\n" );
                 txtNotification.Commit();
             }
-            else if ( levelNumber > 6 && levelNumber <= 8 && !SingletonMonoBehaviour<SaveGameController>.Instance.unlockedLevels[levelNumber - 1] )
+            else if ( levelNumber > GameController.MAXSTORYLEVELS && levelNumber <= GameController.MAXEXTENDEDSTORYLEVELS && !SingletonMonoBehaviour<SaveGameController>.Instance.unlockedLevels[levelNumber - 1] )
             {
-                currentMenu = 0;
+                currentMenu = MenuNotification;
                 notificationType = NotificationStoryUnlock;
 
                 objNotification.SetActiveRecursively( true );
@@ -222,7 +222,7 @@ public class CampaignSelector : MonoBehaviour
                 // Set before the cutscene check, because the Cutscenes scene reads this chapter.
                 SingletonMonoBehaviour<GameController>.Instance.level = levelNumber;
 
-                if ( SingletonMonoBehaviour<GameController>.Instance.level <= 6 )
+                if ( SingletonMonoBehaviour<GameController>.Instance.level <= GameController.MAXSTORYLEVELS )
                 {
                     btnStory.SetActiveRecursively( true );
                     btnLeftStages.active = true;
@@ -231,11 +231,11 @@ public class CampaignSelector : MonoBehaviour
 
                     string text = Localization.instance.Get( "StoryTrainParts" );
                     // e.g. 7 parts collected shows as "7/20".
-                    lblTrainParts.text = text.Replace( "[xxx]", SingletonMonoBehaviour<SaveGameController>.Instance.trainParts[levelNumber - 1].ToString() + "/" + 20.ToString() );
+                    lblTrainParts.text = text.Replace( "[xxx]", SingletonMonoBehaviour<SaveGameController>.Instance.trainParts[levelNumber - 1].ToString() + "/" + GameController.MAXSTORYSTAGES.ToString() );
                     lblTrainParts.Commit();
 
                     // Play cutscene for first time select level 0.
-                    if ( !SingletonMonoBehaviour<SaveGameController>.Instance.playedStoryStages[(SingletonMonoBehaviour<GameController>.Instance.level - 1) * 20] )
+                    if ( !SingletonMonoBehaviour<SaveGameController>.Instance.playedStoryStages[(SingletonMonoBehaviour<GameController>.Instance.level - 1) * GameController.MAXSTORYSTAGES] )
                     {
                         SingletonMonoBehaviour<GameController>.Instance.stage = 1;
 
@@ -266,7 +266,7 @@ public class CampaignSelector : MonoBehaviour
         if ( currentMenu == MenuMain )
 		{
 			// Chapters wrap 8 -> 1 here and 1 -> 8 in OnPrevLevel.
-			if ( SingletonMonoBehaviour<GameController>.Instance.level >= 8 )
+			if ( SingletonMonoBehaviour<GameController>.Instance.level >= GameController.MAXEXTENDEDSTORYLEVELS )
 				SingletonMonoBehaviour<GameController>.Instance.level = 1;
 			else
 				SingletonMonoBehaviour<GameController>.Instance.level++;
@@ -287,7 +287,7 @@ public class CampaignSelector : MonoBehaviour
         if ( currentMenu == MenuMain )
 		{
 			if ( SingletonMonoBehaviour<GameController>.Instance.level <= 1 )
-				SingletonMonoBehaviour<GameController>.Instance.level = 8;
+				SingletonMonoBehaviour<GameController>.Instance.level = GameController.MAXEXTENDEDSTORYLEVELS;
 			else
 				SingletonMonoBehaviour<GameController>.Instance.level--;
 
@@ -354,7 +354,7 @@ public class CampaignSelector : MonoBehaviour
 			}
 			else
 			{
-                currentMenu = 0;
+                currentMenu = MenuNotification;
                 // StoryUnlock makes OK open the shop.
                 notificationType = NotificationStoryUnlock;
 
@@ -395,8 +395,7 @@ public class CampaignSelector : MonoBehaviour
 	{
         if ( currentMenu == MenuChapter )
 		{
-            // 1 is MenuMain.
-            currentMenu = 1;
+            currentMenu = MenuMain;
             lastMenu = currentMenu;
 
 			AudioController.Play("Button Press");

@@ -41,7 +41,7 @@ public class CutscenesController : MonoBehaviour
 
         // firstTime means the chapter's first stage is unplayed, so finishing goes straight into
         // the game.
-        if ( !SingletonMonoBehaviour<SaveGameController>.Instance.playedStoryStages[(SingletonMonoBehaviour<GameController>.Instance.level - 1) * 20] )
+        if ( !SingletonMonoBehaviour<SaveGameController>.Instance.playedStoryStages[(SingletonMonoBehaviour<GameController>.Instance.level - 1) * GameController.MAXSTORYSTAGES] )
             firstTime = true;
 
         // Chapter 1 always opens with the intro. A chapter cutscene uses the chapter as its
@@ -52,12 +52,12 @@ public class CutscenesController : MonoBehaviour
             btnSkip.SetActiveRecursively( true );
         }
         else if ( SingletonMonoBehaviour<GameController>.Instance.level == 20 && SingletonMonoBehaviour<SaveGameController>.Instance.trainParts[SingletonMonoBehaviour<GameController>.Instance.level - 1] >= 20 ||
-                  SingletonMonoBehaviour<GameController>.Instance.level == 6 && SingletonMonoBehaviour<SaveGameController>.Instance.trainParts[SingletonMonoBehaviour<GameController>.Instance.level - 1] >= 20 ) // End of chapter.
+                  SingletonMonoBehaviour<GameController>.Instance.level == GameController.MAXSTORYLEVELS && SingletonMonoBehaviour<SaveGameController>.Instance.trainParts[SingletonMonoBehaviour<GameController>.Instance.level - 1] >= GameController.MAXSTORYSTAGES ) // End of chapter.
         {
             cutsceneType = TypeOutro;
             btnSkip.SetActiveRecursively( false );
         }
-        else // Chapter cutsceneType.
+        else // Chapter cutscene.
         {
             cutsceneType = TypeCutscene;
             sequence = SingletonMonoBehaviour<GameController>.Instance.level;
@@ -79,7 +79,7 @@ public class CutscenesController : MonoBehaviour
             if ( sequence == 2 )
             {
                 tk2dTextMesh lblText = introSequences[sequence - 1].GetComponentInChildren<tk2dTextMesh>();
-                lblText.text = Localization.instance.Get( "Intro4-1" ).Replace( "[xxx]", SingletonMonoBehaviour<SaveGameController>.Instance.playerName ).Replace("\\n", "\n");;
+                lblText.text = Localization.instance.Get( "Intro4-1" ).Replace( "[xxx]", SingletonMonoBehaviour<SaveGameController>.Instance.playerName ).Replace("\\n", "\n");
                 lblText.Commit();
             }
 
@@ -143,13 +143,13 @@ public class CutscenesController : MonoBehaviour
     {
         if ( cutsceneType == TypeIntro )
         {
-            // After the last intro display, the intro continues into chapter cutscene 1 (type 2 is
-            // TypeCutscene) instead of ending.
+            // After the last intro display, the intro continues into chapter cutscene 1
+            // instead of ending.
             if ( sequence >= introSequences.Length )
             {
 				StartCoroutine( "DisableCutscene", introSequences[sequence-1] );
 
-				cutsceneType = 2;
+				cutsceneType = TypeCutscene;
                 sequence = 1;
 
                 PlayCutscene();

@@ -25,7 +25,7 @@ public class DuelSelector : MonoBehaviour
 	private void OnDifficultyNext()
 	{
         // Stops at 6 (10 x 10) with no wraparound.
-        if ( SingletonMonoBehaviour<GameController>.Instance.level < 6 )
+        if ( SingletonMonoBehaviour<GameController>.Instance.level < GameController.MAXDUELLEVELS )
 		{
 			AudioController.Play( "Button Press" );
 

@@ -26,8 +26,8 @@ public class FreePlaySelector : MonoBehaviour
         // A stage carried in from elsewhere below 1 becomes 1, and above 99 is cut to 99, before display.
         if ( SingletonMonoBehaviour<GameController>.Instance.stage < 1 )
             SingletonMonoBehaviour<GameController>.Instance.stage = 1;
-        else if ( SingletonMonoBehaviour<GameController>.Instance.stage > 99 )
-            SingletonMonoBehaviour<GameController>.Instance.stage = 99;
+        else if ( SingletonMonoBehaviour<GameController>.Instance.stage > GameController.MAXFREEPLAYSTAGES )
+            SingletonMonoBehaviour<GameController>.Instance.stage = GameController.MAXFREEPLAYSTAGES;
 
         txtLevel.text = SingletonMonoBehaviour<GameController>.Instance.level.ToString();
         txtLevel.Commit();
@@ -61,7 +61,7 @@ public class FreePlaySelector : MonoBehaviour
 		
         // unlockedLevels is 0-based, so indexing by the current level reads the next level's flag,
         // e.g. level 2 checks index 2, which is level 3.
-        if ( SingletonMonoBehaviour<GameController>.Instance.level + 1 <= 6 )
+        if ( SingletonMonoBehaviour<GameController>.Instance.level + 1 <= GameController.MAXFREEPLAYLEVELS )
 		{
             if ( !SingletonMonoBehaviour<SaveGameController>.Instance.unlockedLevels[SingletonMonoBehaviour<GameController>.Instance.level] )
 			{
@@ -93,7 +93,7 @@ public class FreePlaySelector : MonoBehaviour
         }
         else
         {
-            SingletonMonoBehaviour<GameController>.Instance.stage = 99;
+            SingletonMonoBehaviour<GameController>.Instance.stage = GameController.MAXFREEPLAYSTAGES;
             txtStage.text = SingletonMonoBehaviour<GameController>.Instance.stage.ToString();
         }
         
@@ -107,7 +107,7 @@ public class FreePlaySelector : MonoBehaviour
 	private void OnStageNext()
 	{
         // Stage wraps 99 -> 1.
-        if ( SingletonMonoBehaviour<GameController>.Instance.stage + 1 <= 99 )
+        if ( SingletonMonoBehaviour<GameController>.Instance.stage + 1 <= GameController.MAXFREEPLAYSTAGES )
 		{
             SingletonMonoBehaviour<GameController>.Instance.stage++;
             txtStage.text = SingletonMonoBehaviour<GameController>.Instance.stage.ToString();

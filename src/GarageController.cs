@@ -17,10 +17,10 @@ public class GarageController : MonoBehaviour {
 		// Assumes the save's locomotives array is at least as long as locoButtons; status 2 keeps
 		// the button's own sprite.
 		for (int i = 0; i < locoButtons.Length; i++) {
-			if (SingletonMonoBehaviour<SaveGameController>.Instance.locomotives[i] == 0) {
+			if (SingletonMonoBehaviour<SaveGameController>.Instance.locomotives[i] == (int)LOCOSTATE.OBTAINED) {
                 locoButtons[i].spriteId = locoButtons[i].GetSpriteIdByName("loco-silhouette-" + (i + 1));
             }
-            else if (SingletonMonoBehaviour<SaveGameController>.Instance.locomotives[i] == 1) {
+            else if (SingletonMonoBehaviour<SaveGameController>.Instance.locomotives[i] == (int)LOCOSTATE.CONSTRUCTED) {
                 locoButtons[i].spriteId = locoButtons[i].GetSpriteIdByName("loco-unfinished");
             }
 		}
@@ -50,7 +50,7 @@ public class GarageController : MonoBehaviour {
         imgLoco.gameObject.active = true;
         imgSelect.transform.position = new Vector3(locoButtons[locoId-1].transform.position.x, locoButtons[locoId-1].transform.position.y, imgSelect.transform.position.z);
 
-        if (locoStatus == 0 || locoStatus == 1) {
+        if (locoStatus == (int)LOCOSTATE.OBTAINED || locoStatus == (int)LOCOSTATE.CONSTRUCTED) {
 
             imgLoco.spriteId = imgLoco.GetSpriteIdByName("reward-unfinished");
 
@@ -73,7 +73,7 @@ public class GarageController : MonoBehaviour {
             // turned here into real line breaks.
             txtNotification.text = strCompletion.Replace("[xxx]", targetPercentage.ToString()).Replace("[yyy]", targetStage.ToString()).Replace("\\n", "\n");
         }
-        else if (locoStatus == 2) {
+        else if (locoStatus == (int)LOCOSTATE.FIXED) {
             // The sprite name uses the raw ID string, so "3" selects "reward-complete-3".
             imgLoco.spriteId = imgLoco.GetSpriteIdByName("reward-complete-" + id);
             txtNotification.text = string.Empty;

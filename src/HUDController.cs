@@ -216,7 +216,7 @@ public class HUDController : MonoBehaviour {
 
 		// OnLevelStarting runs again on each level start. The flag stops a second timer coroutine
 		// from being started while one is already running.
-		if (SingletonMonoBehaviour<GameController>.Instance.gameMode == 3 && !isTimerRunning) {
+		if (SingletonMonoBehaviour<GameController>.Instance.gameMode == (int)GAMEMODE.DUEL && !isTimerRunning) {
 			txtTimer.gameObject.active	=	true;
 			isTimerRunning				=	true;
 			// The coroutine is started by name so that StopCoroutine("StartTimer") in OnQuitPuzzle
@@ -359,7 +359,7 @@ public class HUDController : MonoBehaviour {
 
 	private void Update() {
 		// The back key pauses only while gameState is 1.
-		if (Input.GetKeyDown(KeyCode.Escape) && SingletonMonoBehaviour<GameController>.Instance.gameState == 1) {
+		if (Input.GetKeyDown(KeyCode.Escape) && SingletonMonoBehaviour<GameController>.Instance.gameState == (int)GAMESTATE.PLAYING) {
 			OnPausePressed();
 		}
 	}

@@ -91,7 +91,7 @@ public class MainMenuController : MonoBehaviour {
 		if (buttonsActive) {
 			AudioController.Play("Button Press");
 
-			SingletonMonoBehaviour<GameController>.Instance.gameMode = 0;
+			SingletonMonoBehaviour<GameController>.Instance.gameMode = (int)GAMEMODE.CAMPAIGN;
 			SingletonMonoBehaviour<GameController>.Instance.level = 1;
 			SingletonMonoBehaviour<GameController>.Instance.stage = 1;
 
@@ -110,7 +110,7 @@ public class MainMenuController : MonoBehaviour {
 		if (buttonsActive) {
 			AudioController.Play("Button Press");
 			
-			SingletonMonoBehaviour<GameController>.Instance.gameMode = 1;
+			SingletonMonoBehaviour<GameController>.Instance.gameMode = (int)GAMEMODE.FREEPLAY;
 			SingletonMonoBehaviour<GameController>.Instance.level = 1;
 			SingletonMonoBehaviour<GameController>.Instance.stage = 1;
 			
@@ -127,7 +127,7 @@ public class MainMenuController : MonoBehaviour {
             if (SingletonMonoBehaviour<SaveGameController>.Instance.extraContentUnlocked || SingletonMonoBehaviour<SaveGameController>.Instance.generatorUnlocked) {
                 AudioController.Play("Button Press");
 
-                SingletonMonoBehaviour<GameController>.Instance.gameMode = 2;
+                SingletonMonoBehaviour<GameController>.Instance.gameMode = (int)GAMEMODE.RANDOM;
                 SingletonMonoBehaviour<GameController>.Instance.horizontalSize = 5;
                 SingletonMonoBehaviour<GameController>.Instance.verticalSize = 5;
                 SingletonMonoBehaviour<GameController>.Instance.pipePairs = 5;
@@ -152,7 +152,7 @@ public class MainMenuController : MonoBehaviour {
 		if (buttonsActive) {
 			AudioController.Play("Button Press");
 			
-			SingletonMonoBehaviour<GameController>.Instance.gameMode = 4;
+			SingletonMonoBehaviour<GameController>.Instance.gameMode = (int)GAMEMODE.SECRET;
 			SingletonMonoBehaviour<GameController>.Instance.level = 1;
 			SingletonMonoBehaviour<GameController>.Instance.stage = 1;
 			

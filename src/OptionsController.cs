@@ -131,7 +131,7 @@ public class OptionsController : MonoBehaviour {
 			SingletonMonoBehaviour<InAppManager>.Instance.RestorePurchase();
         	btnOK.SetActiveRecursively (false);
         	btnCancel.SetActiveRecursively (false);
-        	txtNotification.text = Localization.instance.Get("InAppProcessing").Replace("\\n", "\n");;
+        	txtNotification.text = Localization.instance.Get("InAppProcessing").Replace("\\n", "\n");
         	txtNotification.Commit();
 		} else {
 			objNotification.SetActiveRecursively (false);
@@ -155,7 +155,7 @@ public class OptionsController : MonoBehaviour {
         context = 3;
         objNotification.SetActiveRecursively (true);
         btnCancel.SetActiveRecursively (false);
-        txtNotification.text = Localization.instance.Get("InAppRestoreDone").Replace("\\n", "\n");;
+        txtNotification.text = Localization.instance.Get("InAppRestoreDone").Replace("\\n", "\n");
         txtNotification.Commit();
 	}
 
@@ -168,7 +168,7 @@ public class OptionsController : MonoBehaviour {
         context = 3;
         objNotification.SetActiveRecursively (true);
         btnCancel.SetActiveRecursively (false);
-        txtNotification.text = Localization.instance.Get("InAppRestoreFailed").Replace("\\n", "\n");;
+        txtNotification.text = Localization.instance.Get("InAppRestoreFailed").Replace("\\n", "\n");
         txtNotification.Commit();
 	}
 	

@@ -14,9 +14,9 @@ public class RandomSelector : MonoBehaviour {
 	// Use this for initialization
 	void Start () {
 		// Entering in any other mode resets it to the defaults used by the main menu.
-		if (SingletonMonoBehaviour<GameController>.Instance.gameMode != 2) {
-			Debug.LogError ("Wrong game mode! Expected: 2");
-			SingletonMonoBehaviour<GameController>.Instance.gameMode = 2;
+		if (SingletonMonoBehaviour<GameController>.Instance.gameMode != (int)GAMEMODE.RANDOM) {
+			Debug.LogError ("Wrong game mode! Expected: " + (int)GAMEMODE.RANDOM);
+			SingletonMonoBehaviour<GameController>.Instance.gameMode = (int)GAMEMODE.RANDOM;
 			SingletonMonoBehaviour<GameController>.Instance.horizontalSize = 5;
 			SingletonMonoBehaviour<GameController>.Instance.verticalSize = 5;
 			SingletonMonoBehaviour<GameController>.Instance.pipePairs = 5;

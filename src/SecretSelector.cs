@@ -41,9 +41,9 @@ public class SecretSelector : MonoBehaviour {
 	
 	void Start () {
 		// This screen relies on game mode 4. Any other mode is forced to 4 with stage 1.
-		if(SingletonMonoBehaviour<GameController>.Instance.gameMode != 4) {
-			Debug.LogError("Wrong game mode! Expected: 4");
-			SingletonMonoBehaviour<GameController>.Instance.gameMode = 4;
+		if(SingletonMonoBehaviour<GameController>.Instance.gameMode != (int)GAMEMODE.SECRET) {
+			Debug.LogError("Wrong game mode! Expected: " + (int)GAMEMODE.SECRET);
+			SingletonMonoBehaviour<GameController>.Instance.gameMode = (int)GAMEMODE.SECRET;
 			SingletonMonoBehaviour<GameController>.Instance.stage = 1;
 		}
 		
@@ -88,8 +88,8 @@ public class SecretSelector : MonoBehaviour {
 	/// 20–39.
 	/// </summary>
 	int CountStars(int level) {
-		int levelStart = (level-1)*20;
-		int levelEnd = level*20 - 1;
+		int levelStart = (level-1)*GameController.MAXSECRETSTAGES;
+		int levelEnd = level*GameController.MAXSECRETSTAGES - 1;
 		
 		int stars = 0;
 		
@@ -306,11 +306,11 @@ public class SecretSelector : MonoBehaviour {
 				
 				// Assumes btnStages holds at least 20 buttons, each with TextMesh and star1–3
 				// children.
-				for(int i=0;i<20;i++) {
+				for(int i=0;i<GameController.MAXSECRETSTAGES;i++) {
 					btnStages[i].transform.FindChild("TextMesh").gameObject.active = true;
 					
 					// Any value other than 1–3, including 0, hides all three stars.
-					switch(SingletonMonoBehaviour<SaveGameController>.Instance.secretStarsCollected[(chapter-1)*20+i]) {
+					switch(SingletonMonoBehaviour<SaveGameController>.Instance.secretStarsCollected[(chapter-1)*GameController.MAXSECRETSTAGES+i]) {
 					case 1:
 						btnStages[i].transform.FindChild("star1").gameObject.active = true;
 						btnStages[i].transform.FindChild("star2").gameObject.active = false;

@@ -265,7 +265,7 @@ public class MenuTests
 		Engine.PressKey(KeyCode.Escape);
 		Engine.Frame(0.001f);
 		Assert.Equal(back, Screen);
-		if (screen == "Game") Assert.NotEqual(1, Game.gameState);
+		if (screen == "Game") Assert.NotEqual((int)GAMESTATE.PLAYING, Game.gameState);
 	}
 
 	[Fact]
