@@ -2,8 +2,6 @@ using UnityEngine;
 
 public class AudioSetup : MonoBehaviour
 {
-	public AudioSetup() {}
-	
 	private void OnEnable()
 	{
 		EventsManager.onEnableSound += OnEnableSound;

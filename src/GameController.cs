@@ -434,13 +434,9 @@ public class GameController : SingletonMonoBehaviour<GameController>
         }
     }
 	
-	/// <summary>
-	/// The parameter pipePairs hides the field. Every use of pipePairs in this method means the
-	/// connected count, not the stage's pair total.
-	/// </summary>
-	private void OnConnectionChange (int pipePairs, int totalPairs)
+	private void OnConnectionChange (int connectedPairs, int totalPairs)
 	{
-		if (pipePairs >= totalPairs)
+		if (connectedPairs >= totalPairs)
 		{	
 			stageData.AllowInteraction = false;
 
@@ -452,11 +448,11 @@ public class GameController : SingletonMonoBehaviour<GameController>
 			lastFillRate = stageData.PercentComplete;
 			lastMoves = stageData.Moves;
 			
-			// A full fill plus at most pipePairs moves gives 3 stars, one of the two gives 2, and
+			// A full fill plus at most connectedPairs moves gives 3 stars, one of the two gives 2, and
 			// neither gives 1. Example: fill 1.0 with 7 moves against 5 pairs gives 2.
-			if ((lastFillRate >= 1) || (lastMoves <= pipePairs))
+			if ((lastFillRate >= 1) || (lastMoves <= connectedPairs))
 			{
-				if ((lastFillRate >= 1) && (lastMoves <= pipePairs))
+				if ((lastFillRate >= 1) && (lastMoves <= connectedPairs))
 				{
 					lastStars = 3;
 				}

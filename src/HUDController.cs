@@ -157,8 +157,8 @@ public class HUDController : MonoBehaviour {
 		txtMove.Commit();
 	}
 
-	private void OnConnectionChange(int pipePairs, int totalPairs) {
-		txtPipeDone.text	=	pipePairs.ToString() + "/" + totalPairs.ToString();
+	private void OnConnectionChange(int connectedPairs, int totalPairs) {
+		txtPipeDone.text	=	connectedPairs.ToString() + "/" + totalPairs.ToString();
 		txtPipeDone.Commit();
 	}
 

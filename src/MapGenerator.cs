@@ -213,10 +213,10 @@ public class MapGenerator : MonoBehaviour {
 			
 			List<int> distinctEdgeValues = new List<int>(4);
 			int edgesSum = 0;
-			foreach (var k in edgesDictionary) {
-				if (!distinctEdgeValues.Contains(k.Value)) {
-					distinctEdgeValues.Add(k.Value);
-					edgesSum += k.Value;
+			foreach (var entry in edgesDictionary) {
+				if (!distinctEdgeValues.Contains(entry.Value)) {
+					distinctEdgeValues.Add(entry.Value);
+					edgesSum += entry.Value;
 				}			
 			}
 
@@ -240,19 +240,19 @@ public class MapGenerator : MonoBehaviour {
 				return false;
 			}
 			
-			List<Vector2> listOfCorners = new List<Vector2>(listOfSides);
+			List<Vector2> sidesWithoutEdges = new List<Vector2>(listOfSides);
 			foreach (Vector2 edge in edgesDictionary.Keys) {
-				listOfCorners.Remove(edge);
+				sidesWithoutEdges.Remove(edge);
 			}
 			// Where every free side is a corner, the start stays among all the sides.
-			if (listOfCorners.Count > 0) listOfSides = listOfCorners;
-			nextAvailableGrid = listOfSides[(Random.Range(0, listOfSides.Count))];
+			if (sidesWithoutEdges.Count > 0) listOfSides = sidesWithoutEdges;
+			nextAvailableGrid = listOfSides[Random.Range(0, listOfSides.Count)];
 		}
 		
 		paths[pairIndex].Add(nextAvailableGrid);
 		puzzle[(int) nextAvailableGrid.x, (int) nextAvailableGrid.y] = -(pairIndex + 1);
 
-		int lastClockwiseValue = 0, lastValue = 0;
+		int lastTurnStep = 0, lastValue = 0;
 		// Step 1 is the start cell, so steps 2..movementLimit add the rest of the path.
 		for (int i = 2; i <= movementLimit; i++) {
 			List<int> possibleMove = CalculatePossibleMove(nextAvailableGrid);
@@ -278,8 +278,8 @@ public class MapGenerator : MonoBehaviour {
 			} else {
 				// The chance to turn grows with the steps since the last turn. With a limit of 10
 				// and 4 steps since the turn, it is 0.2.
-				if (Random.value < ((i - lastClockwiseValue) / 2f) / movementLimit) {
-					lastClockwiseValue = i;
+				if (Random.value < ((i - lastTurnStep) / 2f) / movementLimit) {
+					lastTurnStep = i;
 					lastValue = possibleMove[Random.Range(0, possibleMove.Count)];
 					nextAvailableGrid = AdjacentGrid(lastValue, nextAvailableGrid);
 				} else {
@@ -320,9 +320,9 @@ public class MapGenerator : MonoBehaviour {
 
 	private List<Vector2> FilterDictionary(Dictionary<Vector2, int> dictionary, int byValue) {
 		List<Vector2> resultList = new List<Vector2>(dictionary.Count);
-		foreach (var i in dictionary) {
-			if (i.Value == byValue) {
-				resultList.Add(i.Key);
+		foreach (var entry in dictionary) {
+			if (entry.Value == byValue) {
+				resultList.Add(entry.Key);
 			}
 		}
 		return resultList;
@@ -355,7 +355,7 @@ public class MapGenerator : MonoBehaviour {
 		for (int i = 0; i < horizontalSize; i++) {
 			for (int j = 0; j < verticalSize; j++) {
 				if (puzzle [i, j] == 0) {
-					listOfEmptyGrids.Add (new Vector2 ((float)i, (float)j));
+					listOfEmptyGrids.Add (new Vector2 (i, j));
 				}
 			}
 		}
@@ -413,10 +413,10 @@ public class MapGenerator : MonoBehaviour {
 				if (diagonalGrid == side || puzzle[(int) diagonalGrid.x, (int) diagonalGrid.y] != 0) {
 					int j = i - 4; 
 					int k = i - 3; if (k == 5) k = 1;
-					Vector2 firstDiagonalGrid = AdjacentGrid(j, side);
-					Vector2 secondDiagonalGrid = AdjacentGrid(k, side);
-					if (firstDiagonalGrid == side || puzzle[(int) firstDiagonalGrid.x, (int) firstDiagonalGrid.y] != 0) {
-						if (secondDiagonalGrid == side || puzzle[(int) secondDiagonalGrid.x, (int) secondDiagonalGrid.y] != 0) {
+					Vector2 firstFlankingGrid = AdjacentGrid(j, side);
+					Vector2 secondFlankingGrid = AdjacentGrid(k, side);
+					if (firstFlankingGrid == side || puzzle[(int) firstFlankingGrid.x, (int) firstFlankingGrid.y] != 0) {
+						if (secondFlankingGrid == side || puzzle[(int) secondFlankingGrid.x, (int) secondFlankingGrid.y] != 0) {
 							edgeCounter += 1;
 						}
 					}

@@ -23,10 +23,10 @@ public class PostScore : MonoBehaviour
 		// Replaces the fixed test score with a random four-digit value.
 		_highScore = UnityEngine.Random.Range( 1000, 9999 );
 		
-		Hashtable wtf = new Hashtable();
-	   	wtf.Add( "initials", _initials );
-	   	wtf.Add( "score", _highScore );
-		string data = JSON.JsonEncode( wtf );
+		Hashtable scoreRecord = new Hashtable();
+	   	scoreRecord.Add( "initials", _initials );
+	   	scoreRecord.Add( "score", _highScore );
+		string data = JSON.JsonEncode( scoreRecord );
 		
 		var svc = CreateProxy();
 		svc.OnCompleted += HandleProxyPostScoreOnCompleted;

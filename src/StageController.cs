@@ -971,10 +971,10 @@ public class StageController : MonoBehaviour
 	/// </summary>
 	private void DeletePipe (Vector2 gridLocation, bool includeCurrent = false)
 	{
-		float prevGridPipeType = gridsPipeMap[(int)(gridLocation.x), (int)(gridLocation.y)];
-		int colorIndex = PipeMapToPipeColor(prevGridPipeType);
+		float pipeType = gridsPipeMap[(int)(gridLocation.x), (int)(gridLocation.y)];
+		int colorIndex = PipeMapToPipeColor(pipeType);
 		AudioController.Play("Rail Break");
-		if (prevGridPipeType < 0)
+		if (pipeType < 0)
 		{
 			ClearPath(colorIndex);
 			savedPathIndexes[colorIndex].Add(gridLocation);
@@ -1078,7 +1078,7 @@ public class StageController : MonoBehaviour
 				{
 					// Empty cells are skipped; the freshly generated tiles already show the empty
 					// state.
-					AssignPipe(new Vector2((float)i, (float)j), puzzle[i, j]);
+					AssignPipe(new Vector2(i, j), puzzle[i, j]);
 				}
 			}
 		}
@@ -1203,12 +1203,12 @@ public class StageController : MonoBehaviour
 				Vector2 submittedPipeLocation = GetLastWaypoint(colorIndex);
 				if (lastClickPipeType != 0f && savedPathIndexes[colorIndex].Count > 1 && gridsPipeMap[(int)submittedPipeLocation.x, (int)submittedPipeLocation.y] < 0f)
 				{
-					List<Vector2> copy = new List<Vector2>(savedPathIndexes[colorIndex].Count);
+					List<Vector2> pathPositions = new List<Vector2>(savedPathIndexes[colorIndex].Count);
 					foreach (Vector2 loc in savedPathIndexes[colorIndex])
 					{
-						copy.Add(gridsPosition[(int)loc.x, (int)loc.y]);
+						pathPositions.Add(gridsPosition[(int)loc.x, (int)loc.y]);
 					}
-					EventsManager.PipeConnect(copy, GetRealColor(colorIndex));
+					EventsManager.PipeConnect(pathPositions, GetRealColor(colorIndex));
 					AudioController.Play("Rail Finish");
 				}
 			}

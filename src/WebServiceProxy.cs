@@ -111,9 +111,7 @@ public class WebServiceProxy : MonoBehaviour
 
 	public EnumWebServiceProxyState POST( string url, byte[] data = null, Hashtable headers = null, float requestTimeOut = 3f, bool blockingCall = false ) {
 		if ( data == null ) {
-			string empty = "\0";
-			data = new byte[ 0 ];
-			data = System.Text.Encoding.Default.GetBytes( empty );
+			data = System.Text.Encoding.Default.GetBytes( "\0" );
 		}
 
 		return ProcessAction( EnumWebServiceProxyAction.POST, url, data, headers, requestTimeOut, blockingCall );

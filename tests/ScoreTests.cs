@@ -1,4 +1,4 @@
-// The score screen (J10) and the rules of a finished stage: stars, train parts, a chapter's two locomotives,
+// The score screen and the rules of a finished stage: stars, train parts, a chapter's two locomotives,
 // the next chapter's unlock and the step after stage 20.
 using System.IO;
 using System.Linq;

@@ -77,7 +77,7 @@ namespace UnityEngine
 			}
 			catch (Exception e)
 			{
-				while (e.InnerException != null && e is HttpRequestException == false) e = e.InnerException;
+				while (e.InnerException != null && e is not HttpRequestException) e = e.InnerException;
 				err = e.Message;
 			}
 			finally
