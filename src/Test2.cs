@@ -582,7 +582,7 @@ public class Test2 : MonoBehaviour {
 			if(GUILayout.Button("Get data from service.")) {
 				setBusy(true);
 				WebServiceProxy proxy = CreateProxy();
-				proxy.OnCompleted += HandleProxy1OnCompleted;
+				proxy.OnCompleted += HandleProxyGetDataOnCompleted;
 		
 				// Make sure to add the OnCompleted event listener before making another request
 				writeConsole(string.Empty, false);
@@ -595,7 +595,7 @@ public class Test2 : MonoBehaviour {
 			if(GUILayout.Button("Post data to service.")) {
 				setBusy(true);
 				WebServiceProxy proxy = CreateProxy();
-				proxy.OnCompleted += HandleProxy2OnCompleted;
+				proxy.OnCompleted += HandleProxyPostDataOnCompleted;
 		
 				// Make sure to add the OnCompleted event listener before making another request
 				writeConsole(string.Empty, false);
@@ -608,7 +608,7 @@ public class Test2 : MonoBehaviour {
 			if(GUILayout.Button("Post data to service and return it.")) {
 				setBusy(true);
 				WebServiceProxy proxy = CreateProxy();
-				proxy.OnCompleted += HandleProxy3OnCompleted;
+				proxy.OnCompleted += HandleProxyPostDataAndReturnOnCompleted;
 		
 				// Make sure to add the OnCompleted event listener before making another request
 				writeConsole(string.Empty, false);
@@ -628,7 +628,7 @@ public class Test2 : MonoBehaviour {
 				headers.Add("X-AUTH-USER", _inputText.Trim());
 				
 				WebServiceProxy proxy = CreateProxy();
-				proxy.OnCompleted += HandleProxy4OnCompleted;
+				proxy.OnCompleted += HandleProxyLoginOnCompleted;
 		
 				// Make sure to add the OnCompleted event listener before making another request
 				writeConsole(string.Empty, false);
@@ -765,7 +765,7 @@ public class Test2 : MonoBehaviour {
 		setBusy(false);
 	}
 		
-	private void HandleProxy4OnCompleted(object sender, WebServiceProxyResponseArgs e)
+	private void HandleProxyLoginOnCompleted(object sender, WebServiceProxyResponseArgs e)
 	{
 		writeConsole("[" + e.State.ToString() + "]");
 		if(e.State == EnumWebServiceProxyState.COMPLETED) {
@@ -781,7 +781,7 @@ public class Test2 : MonoBehaviour {
 		setBusy(false);
 	}
 		
-	private void HandleProxy3OnCompleted(object sender, WebServiceProxyResponseArgs e)
+	private void HandleProxyPostDataAndReturnOnCompleted(object sender, WebServiceProxyResponseArgs e)
 	{
 		writeConsole("[" + e.State.ToString() + "]");
 		if(e.State == EnumWebServiceProxyState.COMPLETED) {
@@ -792,7 +792,7 @@ public class Test2 : MonoBehaviour {
 		setBusy(false);
 	}
 		
-	private void HandleProxy2OnCompleted(object sender, WebServiceProxyResponseArgs e)
+	private void HandleProxyPostDataOnCompleted(object sender, WebServiceProxyResponseArgs e)
 	{
 		writeConsole("Response: [" + e.State.ToString() + "]");
 		// Remove the HandleProxyOnCompleted from the event listener after done w/ using proxy. This is not necessary if you destroy it at this point.
@@ -800,7 +800,7 @@ public class Test2 : MonoBehaviour {
 		setBusy(false);
 	}
 		
-	private void HandleProxy1OnCompleted(object sender, WebServiceProxyResponseArgs e)
+	private void HandleProxyGetDataOnCompleted(object sender, WebServiceProxyResponseArgs e)
 	{
 		writeConsole("[" + e.State.ToString() + "]");
 		if(e.State == EnumWebServiceProxyState.COMPLETED) {
